@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+using Dorrilix.Core.Managers;
+
+public class AscendingTextEffect : MonoBehaviour 
+{
+    public Text Text;
+    // Moving Damage Noti
+    [SerializeField] private Rigidbody2D rb;
+
+    public void DoAnimation(Vector3 origin, string zText, Color color)
+    {
+        this.Text.text = zText;
+        this.Text.color = color;
+
+        transform.position = origin;
+
+        this.gameObject.SetActive(true);
+
+        rb.velocity = Vector3.up;
+
+        // The text holds for 0.3 s, fades over 0.8 s, and then returns to the pool.
+        StartCoroutine(FadeToStop(0.3f, 0.8f));
+    }
+
+    private IEnumerator FadeToStop(float messageTime, float fadeTime)
+    {
+        yield return new WaitForSeconds(messageTime);
+
+        // CrossFadeAlpha changes the canvas renderer's alpha, not Text.color, so a reused object
+        // may need its alpha restored before it is shown again.
+        GetComponent<AscendingTextEffect>().Text.CrossFadeAlpha(0f, fadeTime, true); 
+
+        yield return new WaitForSeconds(fadeTime);
+
+        Stop();
+    }
+
+    private void Stop()
+    {
+        PoolManager.ReleaseObject(gameObject);
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using System.Xml.XPath;
+
+namespace Tiled2Unity
+{
+    /// <summary>
+    /// A marker subclass with no members; rectangles are told apart by type alone.
+    /// </summary>
+    public class RectangleObject : TmxObject
+    {
+    }
+}
