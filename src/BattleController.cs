@@ -17,6 +17,7 @@ using Dorrilix.UI;
 /// Drives a battle turn by turn: readies the active unit, shows its movement and reach tiles, and
 /// routes input to move, skill, defend, pause and menu actions before passing the turn.
 /// </summary>
+[DefaultExecutionOrder(20)]
 public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBattleController {
     string mode;
     ILevel level;
@@ -39,10 +40,6 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
     GameLog GameLog;
 
     void Awake () {
-        // Runs in Awake, before InitialiseStart sets mode in Start, so mode is still null here and
-        // the path is built from an empty folder name.
-        debugTilePrefab = Resources.Load<GameObject>(string.Format("Prefabs/UI/{0}/DebugTile", mode));
-        
         isActionsMenuActive = false;
         isMovementPhase = false;
         isActionPhase = false;
@@ -51,6 +48,7 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
         InitialiseStart();
     }
     void Update () {
+        if (activeUnit == null) return;
         // While paused, animating a move or during an AI turn, battle input is ignored; only the
         // pause toggle stays live for a human, and an AI turn only gets the debug controller
         // setup.
@@ -78,6 +76,7 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
         } catch (NullReferenceException) {
             mode = "Orthogonal";
         }
+        debugTilePrefab = Resources.Load<GameObject>(string.Format("Prefabs/UI/{0}/DebugTile", mode));
         // Without a game manager the battle is not started here; BattleStart has to be called
         // later once it exists.
         if (gameManager != null) {

@@ -157,7 +157,7 @@ public class BattleMenu : Singleton<BattleMenu>, ILoadGameManager
 
     private void RepopulateBasicAttackSubmenu()
     {
-        Unit activeUnit = gameManager.ActiveUnit; // Get currently active unit
+        Dorrilix.IngameElements.Units.BasicUnit activeUnit = gameManager.ActiveUnit; // Get currently active unit
 
         string basicAttackName = SkillInfo.GetSkillInfoByID(activeUnit.BasicAttack).Name;
    

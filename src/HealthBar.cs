@@ -1,5 +1,4 @@
 using UnityEngine;
-using Dorrilix.Core.EntityManagement;
 
 /// <summary>
 /// Represents the popup in the left of the screen showing the health of the player.

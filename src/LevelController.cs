@@ -60,7 +60,9 @@ public class LevelController : GameManagerComponent, ILevelController
             Debug.Log("Couldn't find tiled level: offsets have not been set up");
 
         // This second parse reassigns Level and rebuilds every grid from the file.
-        return DeserialiseLevel(levelName);
+        ILevel level = DeserialiseLevel(levelName);
+        Pathfinding.SetLevel(ref level);
+        return level;
     }
     
     /// <summary>

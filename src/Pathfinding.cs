@@ -457,6 +457,9 @@ public static class Pathfinding {
             return (new Vector2(p.x, p.y));
         }
 
+    public Point() {
+    }
+
     public Point(Point p) {
         x = p.x;
         y = p.y;

@@ -10,6 +10,7 @@ using UnityEngine;
 /// Runs rounds. Each turn takes the next unit off currentTurnsQueue and moves it to nextTurnsQueue.
 /// When the current queue is empty, the next queue is sorted by speed and becomes the new round.
 /// </summary>
+[DefaultExecutionOrder(10)]
 public class TurnController : GameManagerComponent, ITurnController
 {
     //TURN CONTROLLER ATTRIBUTES
@@ -247,6 +248,7 @@ public class TurnController : GameManagerComponent, ITurnController
         currentTurnsQueue = SortBySpeed(nextTurnsQueue);
         RoundCounter++;
         nextTurnsQueue.Clear();
+        HudManager.Instance.NewRoundAnimation();
     }
 
     /// <summary>

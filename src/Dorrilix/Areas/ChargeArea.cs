@@ -23,7 +23,7 @@ namespace Dorrilix.Areas
             this.MovingTowards = base.CalculateOrientation(this.Origin, this.Cursor);
             this.ChargeTarget = GetChargeTarget();
             // TargetCanBeMoved keeps its last value when there is no target or no orientation.
-            if (ChargeTarget != null && this.MovingTowards != Orientation.None)
+            if (ChargeTarget != null && this.MovingTowards != Orientation.none)
             {
                 this.TargetCanBeMoved = CheckTargetCanBeMoved(ChargeTarget, GetPathFindingMap(ChargeTarget));
             }
@@ -40,7 +40,7 @@ namespace Dorrilix.Areas
                 .OrderBy(t => chargerPathFinding[t.position.x, t.position.y])
                 .FirstOrDefault();
 
-            if (chargeTarget != null && this.MovingTowards != Orientation.None)
+            if (chargeTarget != null && this.MovingTowards != Orientation.none)
             {
                 Queue<Point> chargePath = this.GetStraightLinePath(this.Caster, chargeTarget, chargerPathFinding);
                 this.TargetCanBeReached = this.CheckTargetCanBeReached(chargePath, chargerPathFinding);

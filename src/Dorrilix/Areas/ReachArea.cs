@@ -1,6 +1,5 @@
 namespace Dorrilix.Areas
 {
-    using Dorrilix.Core.Logic;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -84,9 +83,9 @@ namespace Dorrilix.Areas
         {
             GameObject reachTile = GameObject.Instantiate(reachTilePrefab);
             reachTile.transform.position = new Vector2(posX, posY);
-            if (this.Projection.HasOffset())
+            if (Projection.HasOffset())
             {
-                float[] offsets = this.Projection.GetOffset();
+                float[] offsets = Projection.GetOffset();
                 posX = posX - offsets[0];
                 posY = posY - offsets[1];
             }

@@ -1,7 +1,6 @@
 namespace Dorrilix.Areas
 {
     using Dorrilix.Core.Managers;
-    using Dorrilix.Effects;
     using Dorrilix.IngameElements.Units;
     using System.Collections.Generic;
     using System.Linq;
@@ -88,9 +87,9 @@ namespace Dorrilix.Areas
         {
             GameObject warstreamTile = Instantiate(warstreamTilePrefab);
             warstreamTile.transform.position = new Vector2(posX, posY);
-            if (this.Projection.HasOffset())
+            if (Projection.HasOffset())
             {
-                float[] offsets = this.Projection.GetOffset();
+                float[] offsets = Projection.GetOffset();
                 // The name carries the grid coordinate with the projection offset taken off, while
                 // the transform keeps the raw position set above.
                 posX = posX - offsets[0];

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Dorrilix.Areas;
 using Dorrilix.Core.Managers;
-using Dorrilix.Gameplay.Control;
 using Dorrilix.IngameElements.Units;
 using UnityEngine;
 

@@ -12,6 +12,7 @@ namespace Dorrilix.Core.Managers
     [RequireComponent(typeof(TurnController))]
     [RequireComponent(typeof(LevelController))]
     [RequireComponent(typeof(Score.ScoreController))]
+    [DefaultExecutionOrder(-10)]
     public class GameManager : Singleton<GameManager>, IGameManager
     {
         #region Editor variables

@@ -1,0 +1,6 @@
+namespace Dorrilix.Core.Gameflow
+{
+    public interface IUnitProvider
+    {
+    }
+}

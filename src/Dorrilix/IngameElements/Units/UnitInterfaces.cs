@@ -1,0 +1,10 @@
+namespace Dorrilix.IngameElements.Units
+{
+    public interface IBasicUnit
+    {
+    }
+
+    public interface IWarstreamerUnit
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dorrilix.Units.Animations
+{
+    public enum ReceiveDamageAnimations
+    {
+        squeeze,
+        shove
+    }
+}
