@@ -61,7 +61,7 @@ public static class Commands
         do
         {
             Engine.RunFrame();
-        } while (Engine.IsBusy && ++frames < MaxFrames && !Application.quitRequested);
+        } while (Engine.IsBusy && ++frames < MaxFrames);
     }
 
     static void Click(string name)

@@ -11,15 +11,17 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        bool quit = false;
+        Application.quitting += () => quit = true;
         BattleScene.Register(args.Contains("--ai"), args.Contains("--isometric"));
         SceneManager.LoadScene(BattleScene.SceneName);
         Commands.RunUntilIdle();
 
         string line;
-        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+        while (!quit && (line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
-            Commands.Execute(line);
+            if (line == "dump") DebugDump.Dump(); else Commands.Execute(line);
         }
     }
 }

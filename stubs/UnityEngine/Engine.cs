@@ -442,7 +442,7 @@ namespace UnityEngine
         {
             if (type.IsArray) return IsSerializable(type.GetElementType());
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(type.GetGenericArguments()[0]);
-            return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+            return type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
                 || (!type.IsInterface && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false));
         }
 

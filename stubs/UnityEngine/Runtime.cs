@@ -63,9 +63,13 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isEditor { get { return false; } }
-        public static bool quitRequested { get; private set; }
 
-        public static void Quit() { quitRequested = true; }
+        /// <summary>
+        /// Raised by Quit; the host ends its loop.
+        /// </summary>
+        public static event Action quitting;
+
+        public static void Quit() { quitting?.Invoke(); }
     }
 
     public static class Screen

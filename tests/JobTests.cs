@@ -1,0 +1,168 @@
+using System.Linq;
+using Dorrilix.Core.Managers;
+using Dorrilix.IngameElements.Units;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// One test for each job of the game, played through the example's scene and commands.
+/// </summary>
+public class JobTests : Battle
+{
+    static Text Label(string path)
+    {
+        return GameObject.Find("BattleOverlayCanvas").transform.Find(path).GetComponent<Text>();
+    }
+
+    [Fact]
+    public void BattleStartsWithTheFastestUnitsTurn()
+    {
+        Start();
+
+        Assert.Contains("Battle Starts!!", LogLines);
+        ILevel level = Game.Level;
+        Assert.Equal(20, level.Width);
+        Assert.Equal(TerrainType.bridge, level.TerrainInfo[9, 5].terrainType);
+        Assert.Equal("player2_Raider", level.UnitsInfo[12, 5].name);
+        Assert.Equal("Chest", level.ObjectsInfo[8, 8].name);
+        Assert.Equal("player1_Brawler", Active.name);
+        Assert.Equal(new[] { "player2_Raider", "player1_Streamer", "player2_Broadcaster", "player1_Grenadier", "player2_Sapper", "player1_Tank", "player2_Juggernaut" },
+            Game.TurnController.GetCurrentTurnQueue().Select(u => u.name));
+        Assert.Equal(new Point(7, 5), CursorAt);
+        Assert.Equal(Color.blue, GameObject.Find("Cursor").GetComponent<SpriteRenderer>().color);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("MovementTile"));
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("SkillAreaTile"));
+        Transform menu = BattleMenu.Instance.transform;
+        Assert.Equal("Melee Attack", menu.Find("ActionsPanel/Attack_btn/Text").GetComponent<Text>().text);
+        Assert.Equal(new[] { "Barrage (6 SP)", "Charge (5 SP)" },
+            menu.Find("SkillsPanel/SkillsSubmenu").Cast<Transform>().Select(b => b.GetChild(0).GetComponent<Text>().text));
+        Assert.Equal("P1 Score: 0", Label("Score/Player1Score/Score").text);
+        Assert.Equal("P2 Score: 0", Label("Score/Player2Score/Score").text);
+    }
+
+    [Fact]
+    public void CursorMovesByActionsAxesAndMouseInsideTheLevel()
+    {
+        Start();
+
+        Play("MoveUp", "MoveLeft");
+        Assert.Equal(new Point(6, 6), CursorAt);
+        Play("MoveHorizontal 1", "MoveHorizontal 1");
+        Assert.Equal(new Point(7, 6), CursorAt);
+        Play("wait 0.3", "MoveHorizontal 1", "MoveVertical -1");
+        Assert.Equal(new Point(8, 6), CursorAt);
+        Play("mouse 100 900");
+        Vector3 pointed = Camera.main.ScreenToWorldPoint(new Vector3(100, 900, 0));
+        Assert.Equal(new Point(Mathf.FloorToInt(pointed.x), Mathf.FloorToInt(pointed.y)), CursorAt);
+        CursorTo(19, 11);
+        Play("MoveRight", "MoveUp");
+        Assert.Equal(new Point(19, 11), CursorAt);
+
+        CursorTo(7, 5);
+        Play("Accept", "MoveLeft", "mouse 0 0");
+        Assert.Equal(new Point(7, 5), CursorAt);
+    }
+
+    [Fact]
+    public void UnitWalksAPathToATileInReach()
+    {
+        Start();
+        BasicUnit brawler = Active;
+
+        CursorTo(7, 9);
+        Play("Accept");
+        Assert.Contains("Invalid destination, out of reach.", LogLines);
+        Assert.Equal(new Point(7, 5), brawler.position);
+
+        CursorTo(11, 5);
+        Play("Accept");
+        Assert.Contains("Valid destination. Onwards!", LogLines);
+        Assert.Equal(new Point(11, 5), brawler.position);
+        Assert.Same(brawler.gameObject, Game.Level.UnitsInfo[11, 5]);
+        Assert.Null(Game.Level.UnitsInfo[7, 5]);
+        Assert.True(BattleMenu.Instance.isActionsMenuActive);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("MovementTile"));
+    }
+
+    [Fact]
+    public void AcceptOnItsOwnTileOpensTheMenuWhereItStands()
+    {
+        Start();
+
+        Play("Accept");
+
+        Assert.Equal(new Point(7, 5), Active.position);
+        Assert.True(BattleMenu.Instance.isActionsMenuActive);
+    }
+
+    [Fact]
+    public void CancelPutsTheUnitBackAndDropsASkillArea()
+    {
+        Start();
+        CursorTo(9, 5);
+        Play("Accept", "Cancel");
+
+        Assert.Equal(new Point(7, 5), Active.position);
+        Assert.False(BattleMenu.Instance.isActionsMenuActive);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("MovementTile"));
+
+        Play("Accept", "click Skills_btn", "click Barrage (6 SP)");
+        Assert.NotNull(GameObject.Find("SkillTiles"));
+        Play("OpenMenu");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("SkillAreaTileGroup"));
+        Assert.True(BattleMenu.Instance.isActionsMenuActive);
+    }
+
+    [Fact]
+    public void BasicAttackDamagesAndKillsAndPassesTheTurn()
+    {
+        Start();
+        BasicUnit raider = Unit("player2_Raider");
+
+        Play("click Attack_btn");
+        Assert.Equal(0, raider.Stats.HP - raider.InitialStats.HP);
+        Play("Attack");
+        CursorTo(12, 5);
+        Play("Accept");
+        Assert.Contains("Target is out of range!", LogLines);
+        Play("Cancel", "Cancel");
+
+        CursorTo(11, 5);
+        Play("Accept", "click Melee Attack");
+        CursorTo(12, 5);
+        Play("Accept");
+        Assert.True(raider.Stats.HP < raider.InitialStats.HP);
+        Assert.Contains(raider.Stats.HP.ToString(), LogLines.First(l => l.Contains("received, HP left")));
+        Assert.Equal((float)raider.Stats.HP / raider.InitialStats.HP, raider.transform.parent.Find("HealthBar/Background/Bar").GetComponent<Image>().fillAmount);
+        Assert.Equal("player2_Raider", Active.name);
+
+        raider.Stats.HP = 1;
+        Play("EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn");
+        Assert.Equal("player1_Brawler", Active.name);
+        Play("Attack");
+        CursorTo(12, 5);
+        Play("Accept");
+        Assert.True(raider == null);
+        Assert.DoesNotContain(Game.TurnController.GetCurrentTurnQueue().Concat(Game.TurnController.GetNextTurnQueue()), u => u.name == "player2_Raider");
+        Assert.True(Game.Level.UnitsInfo[12, 5] == null);
+        Assert.Equal(100f, Game.GetComponent<Dorrilix.Score.ScoreController>().Score.PlayerScores[0].WarfarePoints);
+    }
+
+    [Fact]
+    public void DefendRaisesDefenceUntilTheUnitsNextTurn()
+    {
+        Start();
+        BasicUnit brawler = Active;
+
+        Play("Defend");
+
+        Assert.Contains("Applied Buff physicalDefense 125% for 1 turns!", LogLines);
+        Assert.Equal(4, brawler.Stats.physicalDefense);
+        Assert.Equal("player2_Raider", Active.name);
+        Play("Accept", "click Defend_btn");
+        Play("EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn");
+        Assert.Same(brawler, Active);
+        Assert.Equal(3, brawler.Stats.physicalDefense);
+    }
+}
