@@ -166,3 +166,200 @@ public class JobTests : Battle
         Assert.Equal(3, brawler.Stats.physicalDefense);
     }
 }
+
+public class SkillJobTests : Battle
+{
+    static Dorrilix.Score.ScoreController Score { get { return Game.GetComponent<Dorrilix.Score.ScoreController>(); } }
+
+    void EndTurnsUntil(string unitName)
+    {
+        for (int turn = 0; turn < 8 && Active.name != unitName; turn++) Play("EndTurn");
+    }
+
+    [Fact]
+    public void SkillsMenuListsSkillsAndKeepsTheTurnWithoutTargetsOrSp()
+    {
+        Start();
+
+        Play("Accept", "click Skills_btn");
+        Transform submenu = BattleMenu.Instance.transform.Find("SkillsPanel/SkillsSubmenu");
+        Assert.True(submenu.gameObject.activeInHierarchy);
+        Assert.Equal(2, submenu.childCount);
+
+        Play("click Barrage (6 SP)");
+        Assert.Equal(9, GameObject.Find("SkillTiles").transform.childCount);
+        Play("Accept");
+        Assert.Contains("No unit will be affected by the Area of Effect!", LogLines);
+        Assert.Equal("player1_Brawler", Active.name);
+
+        Unit("player2_Raider").ChangePosition(new Point(8, 5));
+        Active.Stats.SP = 5;
+        Play("Cancel", "click Skills_btn", "click Barrage (6 SP)", "Accept");
+        Assert.Contains(" And unit doesn't have the required skill points!", LogLines);
+        Assert.Equal("player1_Brawler", Active.name);
+        Assert.Equal(5, Active.Stats.SP);
+    }
+
+    [Fact]
+    public void BarrageHitsEveryTargetAroundTheCaster()
+    {
+        Start();
+        BasicUnit raider = Unit("player2_Raider"), sapper = Unit("player2_Sapper");
+        sapper.ChangePosition(new Point(11, 6));
+
+        CursorTo(11, 5);
+        Play("Accept", "click Skills_btn", "click Barrage (6 SP)", "Accept");
+
+        Assert.True(raider.Stats.HP < raider.InitialStats.HP);
+        Assert.True(sapper.Stats.HP < sapper.InitialStats.HP);
+        Assert.Equal(20 - 6, Unit("player1_Brawler").Stats.SP);
+        Assert.Equal("player2_Raider", Active.name);
+    }
+
+    [Fact]
+    public void ChargeRunsToTheFirstTargetAndPushesIt()
+    {
+        Start();
+        BasicUnit brawler = Active, raider = Unit("player2_Raider");
+
+        CursorTo(10, 5);
+        Play("Accept", "click Skills_btn", "click Charge (5 SP)", "MoveRight", "Accept");
+
+        Assert.Equal(new Point(11, 5), brawler.position);
+        Assert.Equal(new Point(13, 5), raider.position);
+        Assert.True(raider.Stats.HP < raider.InitialStats.HP);
+    }
+
+    [Fact]
+    public void ChargeIsRefusedWhenTheWayIsBlocked()
+    {
+        Start();
+        Unit("player1_Tank").ChangePosition(new Point(8, 5));
+        Unit("player2_Raider").ChangePosition(new Point(10, 5));
+
+        Play("Accept", "click Skills_btn", "click Charge (5 SP)", "MoveRight", "Accept");
+
+        Assert.Contains("Can't reach the target!", LogLines);
+        Assert.Equal(new Point(7, 5), Active.position);
+        Assert.Equal("player1_Brawler", Active.name);
+    }
+
+    [Fact]
+    public void CannonFiresALaserThatWeakensAlongTheLine()
+    {
+        Start();
+        EndTurnsUntil("player1_Tank");
+        BasicUnit raider = Unit("player2_Raider"), sapper = Unit("player2_Sapper");
+        raider.ChangePosition(new Point(5, 5));
+        sapper.ChangePosition(new Point(6, 5));
+
+        Play("Accept", "click Skills_btn", "click Cannon (8 SP)", "MoveRight");
+        Assert.Equal(6, GameObject.Find("SkillTiles").transform.childCount);
+        Play("Accept");
+
+        int first = raider.InitialStats.HP - raider.Stats.HP, second = sapper.InitialStats.HP - sapper.Stats.HP;
+        Assert.True(first > 0 && second > 0 && second < first, first + " " + second);
+    }
+
+    [Fact]
+    public void GrenadeIsAimedWithinReachAndHitsAStarOfThree()
+    {
+        Start();
+        EndTurnsUntil("player1_Grenadier");
+        BasicUnit raider = Unit("player2_Raider"), sapper = Unit("player2_Sapper");
+        raider.ChangePosition(new Point(6, 5));
+        sapper.ChangePosition(new Point(5, 6));
+
+        Play("Accept", "click Skills_btn", "click Grenade (6 SP)");
+        Assert.Equal(13, GameObject.Find("ReachTiles").transform.childCount);
+        Play("MoveUp", "MoveUp", "MoveUp", "MoveUp");
+        Assert.Equal(new Point(5, 5), CursorAt);
+        Play("Accept");
+
+        Assert.True(raider.Stats.HP < raider.InitialStats.HP);
+        Assert.True(sapper.Stats.HP < sapper.InitialStats.HP);
+    }
+
+    [Fact]
+    public void WarstreamGathersUnitsScoresEachTurnAndEndsOnAMove()
+    {
+        Start();
+        EndTurnsUntil("player1_Streamer");
+        var streamer = (WarstreamerUnit)Active;
+        BasicUnit brawler = Unit("player1_Brawler");
+
+        Play("Accept", "click Skills_btn", "click Warstream (8 SP)", "Accept");
+        Assert.NotNull(streamer.Warstream);
+        Assert.Contains(streamer, brawler.StreamedBy);
+        Assert.Contains(brawler, streamer.Warstream.Targets);
+
+        BasicUnit raider = Unit("player2_Raider");
+        raider.ChangePosition(new Point(9, 6));
+        EndTurnsUntil("player1_Brawler");
+        CursorTo(8, 5);
+        Play("Accept");
+        Assert.DoesNotContain(streamer, brawler.StreamedBy);
+        Assert.DoesNotContain(brawler, streamer.Warstream.Targets);
+        Play("EndTurn");
+        CursorTo(7, 6);
+        Play("Accept");
+        Assert.Contains(streamer, raider.StreamedBy);
+        Assert.Contains(raider, streamer.Warstream.Targets);
+
+        Play("EndTurn");
+        Assert.Equal(1, streamer.Warstream.Length);
+        Assert.True(Score.Score.PlayerScores[0].PropagandaPoints > 0);
+
+        CursorTo(5, 8);
+        Play("Accept");
+        Assert.True(streamer.Warstream == null);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("WarstreamTileGroup"));
+    }
+
+    [Fact]
+    public void KillingAWarstreamerScoresForTheOtherSide()
+    {
+        Start();
+        var broadcaster = (WarstreamerUnit)Unit("player2_Broadcaster");
+        broadcaster.ChangePosition(new Point(8, 5));
+        broadcaster.Stats.HP = 1;
+
+        Play("Attack");
+        CursorTo(8, 5);
+        Play("Accept");
+
+        Assert.True(broadcaster == null);
+        Assert.Equal(10f * 12, Score.Score.PlayerScores[0].WarfarePoints);
+        Assert.Equal(250f, Score.Score.PlayerScores[1].PropagandaPoints);
+    }
+
+    [Fact]
+    public void PropagandaSkillsPutTheirEffectOnTheFirstTarget()
+    {
+        Start();
+        EndTurnsUntil("player1_Streamer");
+        var streamer = (WarstreamerUnit)Active;
+        BasicUnit brawler = Unit("player1_Brawler");
+        Unit("player2_Broadcaster").ChangePosition(new Point(6, 8));
+
+        Play("Accept", "click Skills_btn", "click Martyrdom (5 SP)", "MoveRight", "MoveRight", "MoveDown", "MoveDown", "Accept");
+        Assert.Contains("Applied Propaganda Effect Martyrdom for 5 turns!", LogLines);
+        Assert.Equal(5, brawler.Attributes.WarstreamingEffects["Martyrdom"]);
+
+        EndTurnsUntil("player1_Brawler");
+        Assert.Equal(4, brawler.Attributes.WarstreamingEffects["Martyrdom"]);
+
+        EndTurnsUntil("player1_Streamer");
+        Play("Accept", "click Skills_btn", "click Sniffing (2 SP)", "MoveRight", "MoveUp", "Accept");
+        Assert.Contains("Target's warstream has nothing. Ridiculous.", LogLines);
+
+        EndTurnsUntil("player1_Streamer");
+        Play("Accept", "click Skills_btn", "click Stream Piracy (6 SP)", "MoveRight", "MoveUp", "Accept");
+        Assert.Contains("Applied Propaganda Effect StreamPiracy for 3 turns!", LogLines);
+
+        EndTurnsUntil("player1_Streamer");
+        Play("Accept", "click Skills_btn", "click Character Focus (4 SP)", "MoveRight", "MoveRight", "MoveDown", "MoveDown", "Accept");
+        Assert.Contains("Applied Propaganda Effect CharacterFocus for 4 turns!", LogLines);
+        Assert.Equal(4f + 0.2f, Score.GetWarfareModifiersFromUnitEffects(brawler.Attributes.GetPropagandaEffects()), 3);
+    }
+}

@@ -30,11 +30,16 @@ namespace UnityEngine
         public static int FrameCount { get; private set; }
 
         /// <summary>
-        /// True while coroutines, invokes or end-of-frame work (destroys, scene loads) wait.
+        /// True while Starts, coroutines, invokes or end-of-frame work (destroys, scene loads)
+        /// wait.
         /// </summary>
         public static bool IsBusy
         {
-            get { return routines.Count > 0 || invokes.Count > 0 || toDestroy.Count > 0 || endOfFrameActions.Count > 0; }
+            get
+            {
+                return routines.Count > 0 || invokes.Count > 0 || toDestroy.Count > 0 || endOfFrameActions.Count > 0
+                    || behaviours.Any(b => !b.started && b.awoken && b.enabled && b.gameObject.activeInHierarchy);
+            }
         }
 
         class Routine
