@@ -363,3 +363,212 @@ public class SkillJobTests : Battle
         Assert.Equal(4f + 0.2f, Score.GetWarfareModifiersFromUnitEffects(brawler.Attributes.GetPropagandaEffects()), 3);
     }
 }
+
+public class FlowJobTests : Battle
+{
+    static Transform Overlay { get { return GameObject.Find("BattleOverlayCanvas").transform; } }
+
+    [Fact]
+    public void EndTurnPassesByRoundsRecoveringSpAndCountingDownBuffs()
+    {
+        Start();
+        BasicUnit brawler = Active;
+        Text newRound = HudManager.Instance.NewRoundText;
+
+        Play("Accept", "click EndTurn_btn");
+        Assert.Equal("player2_Raider", Active.name);
+        Play("EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn");
+        Assert.Equal("player2_Juggernaut", Active.name);
+        brawler.Attributes.ApplyBuff("speed", 2f, 2);
+        brawler.Stats.SP = 5;
+        Play("EndTurn");
+
+        Assert.Same(brawler, Active);
+        Assert.Equal(1, Game.GetComponent<TurnController>().RoundCounter);
+        Assert.False(newRound.gameObject.activeSelf);
+        Assert.Equal(-550f, newRound.GetComponent<RectTransform>().anchoredPosition.x);
+        Assert.Equal(12, brawler.Stats.SP);
+        Assert.Equal("12/20", brawler.transform.parent.Find("SkillPointsMeter/Text").GetComponent<Text>().text);
+        Assert.Equal(1f, brawler.Attributes.AppliedBuffs["speed"][1]);
+        Assert.Equal(18, brawler.Stats.speed);
+    }
+
+    [Fact]
+    public void ActionOrderBadgesAndHealthBarsToggle()
+    {
+        Start();
+        GameObject badge = Unit("player2_Raider").TurnOrderObject;
+        GameObject healthBar = Unit("player2_Raider").transform.parent.Find("HealthBar").gameObject;
+
+        Play("ToggleShowActionOrder");
+        Assert.False(badge.activeSelf);
+        Assert.Equal("1", badge.transform.Find("Text").GetComponent<Text>().text);
+        Play("ToggleShowActionOrder");
+        Assert.True(badge.activeSelf);
+
+        HudManager.Instance.ToggleHealthBarsVisibility();
+        Assert.False(healthBar.activeSelf);
+        HudManager.Instance.ToggleHealthBarsVisibility();
+        Assert.True(healthBar.activeSelf);
+    }
+
+    [Fact]
+    public void TileInfoReportsTerrainObjectUnitAndObstacles()
+    {
+        Start();
+
+        Play("GetTileInfo");
+        CursorTo(8, 8);
+        Play("GetTileInfo");
+        CursorTo(7, 3);
+        Play("GetTileInfo");
+
+        string log = Log.ToString();
+        Assert.Contains("Inspecting tile[7,5]: ", log);
+        Assert.Contains("Type => road with evasion rate 0% and distance cost 1", log);
+        Assert.Contains("Has unit => player1_Brawler of type Brawler", log);
+        Assert.Contains("Unit attributes => HP: 30 SP: 20 Mov: 4 Att: 6 Def: 3 Speed: 9", log);
+        Assert.Contains("Has object => Chest of type readable", log);
+        Assert.Contains("Type => obstacle with evasion rate 0% and distance cost 9999", log);
+        Assert.Contains("This is some kind of obstacle.", log);
+    }
+
+    [Fact]
+    public void PauseStopsGameTimeAndShowsTheOverlay()
+    {
+        Start();
+        GameObject overlay = Overlay.Find("PauseOverlay").gameObject;
+
+        Play("TogglePause", "EndTurn");
+
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(overlay.activeSelf);
+        Assert.Equal("player1_Brawler", Active.name);
+        Play("TogglePause");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(overlay.activeSelf);
+    }
+
+    [Fact]
+    public void QuitMenuOpensClosesAndAsksBeforeQuitting()
+    {
+        Start();
+        Transform menu = Overlay.Find("IngameMenu");
+        bool quit = false;
+        System.Action onQuit = () => quit = true;
+        Application.quitting += onQuit;
+
+        Play("OpenMenu", "EndTurn");
+        Assert.True(menu.gameObject.activeSelf);
+        Assert.Equal("player1_Brawler", Active.name);
+        Play("OpenMenu");
+        Assert.False(menu.gameObject.activeSelf);
+
+        Play("OpenMenu", "click Quit to main menu");
+        Transform mainMenuPanel = menu.Find("ConfirmationPanels/ConfirmQuitToMainMenu");
+        Assert.True(mainMenuPanel.gameObject.activeSelf);
+        Assert.Equal("Are you sure?", mainMenuPanel.Find("Question").GetComponent<Text>().text);
+        Play("click No");
+        Assert.False(menu.gameObject.activeSelf);
+        Play("OpenMenu", "click Quit to main menu", "click Yes");
+        Assert.Contains(LogLines, l => l.Contains("Scene 'MainMenu' couldn't be loaded"));
+
+        Play("click No", "OpenMenu", "click QuitToDesktop_btn");
+        Assert.True(menu.Find("ConfirmationPanels/ConfirmQuitToDesktop").gameObject.activeSelf);
+        Play("click Yes");
+        Application.quitting -= onQuit;
+        Assert.True(quit);
+    }
+
+    [Fact]
+    public void CameraScrollsInsideTheMapAndGlidesToTheActiveUnit()
+    {
+        Start();
+        Transform camera = Camera.main.transform;
+        float x = camera.position.x;
+
+        Play("MoveCameraHorizontal 1");
+        Assert.Equal(x + 0.175f, camera.position.x, 3);
+        Play("mouse 1915 540");
+        Assert.Equal(x + 0.275f, camera.position.x, 3);
+        for (int i = 0; i < 30; i++) Play("MoveCameraHorizontal -1", "MoveCameraVertical -1");
+        Assert.InRange(camera.position.x, 8f, 8.175f);
+        Assert.InRange(camera.position.y, 4.5f, 4.675f);
+
+        Play("EndTurn");
+        Assert.True(camera.position.x > 9f);
+
+        var fitted = new GameObject("FittedCamera");
+        fitted.AddComponent<Camera>();
+        fitted.AddComponent<OrthoAdjust>();
+        Play("wait 0.1");
+        Assert.Equal(6f, fitted.GetComponent<Camera>().orthographicSize);
+        Assert.Equal(new Vector3(10, 6, -1), fitted.transform.position);
+    }
+
+    [Fact]
+    public void ComputerPlayerAttacksInRangeOrWalksTowardsAnEnemy()
+    {
+        Start(aiPlayer: true);
+        BasicUnit brawler = Active, raider = Unit("player2_Raider");
+
+        Play("EndTurn");
+        Assert.Contains("AI turn!", LogLines);
+        Assert.Contains(LogLines, l => l.StartsWith("Locking target: player1_Brawler"));
+        Assert.Contains("Wham! That's P2 playing. Your turn.", LogLines);
+        Assert.Equal(8, raider.position.x);
+        Assert.Equal("player1_Streamer", Active.name);
+
+        Play("EndTurn", "EndTurn", "EndTurn");
+        Assert.Same(brawler, Active);
+        Play("Attack", "Cancel", "Cancel");
+        CursorTo(raider.position.x + 1, raider.position.y);
+        Play("Accept", "click EndTurn_btn");
+        Assert.True(brawler.Stats.HP < brawler.InitialStats.HP);
+    }
+
+    [Fact]
+    public void ScoreHistoryRatiosAndAPropagandaVictoryRestartTheBattle()
+    {
+        Start();
+        var score = Game.GetComponent<Dorrilix.Score.ScoreController>();
+        Play("EndTurn", "EndTurn");
+        Play("Accept", "click Skills_btn", "click Warstream (8 SP)", "Accept");
+        for (int turn = 0; turn < 7; turn++) Play("EndTurn");
+
+        Assert.Equal(Game.GetComponent<TurnController>().TurnCounter, score.ScoreHistory.Count);
+        Assert.Equal(0.6f, Overlay.Find("Score/PropagandaScoreBar/Bar").GetComponent<Image>().fillAmount, 3);
+        Assert.Equal(0.5f, Overlay.Find("Score/WarfareScoreBar/Bar").GetComponent<Image>().fillAmount, 3);
+        Assert.StartsWith("P1 Score: ", Overlay.Find("Score/Player1Score/Score").GetComponent<Text>().text);
+        Assert.NotEqual("P1 Score: 0", Overlay.Find("Score/Player1Score/Score").GetComponent<Text>().text);
+
+        for (int turn = 0; turn < 8 && !Log.ToString().Contains("won!!!"); turn++) Play("EndTurn");
+
+        string log = Log.ToString();
+        Assert.Contains("P1 is close to a Propaganda Victory!!!", log);
+        Assert.Contains("player1 won!!! Congratulations on their Propaganda Score victory.", log);
+        Assert.Contains("Restarting battle in...\n3\n2\n1\n".Replace("\n", System.Environment.NewLine), log);
+        Assert.Equal(2, LogLines.Count(l => l == "Battle Starts!!"));
+        Assert.Equal(1, Game.GetComponent<TurnController>().TurnCounter);
+    }
+
+    [Fact]
+    public void LastUnitKilledWinsByDomination()
+    {
+        Start();
+        foreach (string name in new[] { "player2_Broadcaster", "player2_Sapper", "player2_Juggernaut" })
+        {
+            Game.TurnController.RemoveUnit(GameObject.Find(name));
+        }
+        BasicUnit raider = Unit("player2_Raider");
+        raider.ChangePosition(new Point(8, 5));
+        raider.Stats.HP = 1;
+
+        Play("Attack");
+        CursorTo(8, 5);
+        Play("Accept");
+
+        Assert.Contains("player1 won!!! Congratulations on their Domination victory.", LogLines);
+        Assert.Equal(2, LogLines.Count(l => l == "Battle Starts!!"));
+    }
+}

@@ -142,7 +142,7 @@ namespace UnityEngine
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+        public static float Lerp(float a, float b, float t) { return t >= 1 ? b : a + (b - a) * Clamp01(t); }
 
         public static float Clamp(float value, float min, float max)
         {
