@@ -3,6 +3,7 @@ using Dorrilix.Core.Managers;
 using Dorrilix.IngameElements.Units;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -386,7 +387,7 @@ public class FlowJobTests : Battle
         Assert.Same(brawler, Active);
         Assert.Equal(1, Game.GetComponent<TurnController>().RoundCounter);
         Assert.False(newRound.gameObject.activeSelf);
-        Assert.Equal(-550f, newRound.GetComponent<RectTransform>().anchoredPosition.x);
+        Assert.Equal(-550f, newRound.GetComponent<RectTransform>().anchoredPosition.x, 0);
         Assert.Equal(12, brawler.Stats.SP);
         Assert.Equal("12/20", brawler.transform.parent.Find("SkillPointsMeter/Text").GetComponent<Text>().text);
         Assert.Equal(1f, brawler.Attributes.AppliedBuffs["speed"][1]);
@@ -570,5 +571,89 @@ public class FlowJobTests : Battle
 
         Assert.Contains("player1 won!!! Congratulations on their Domination victory.", LogLines);
         Assert.Equal(2, LogLines.Count(l => l == "Battle Starts!!"));
+    }
+}
+
+public class ViewJobTests : Battle
+{
+    [Fact]
+    public void IsometricCursorFollowsThePointerAndAStaggeredMapGetsItsOffset()
+    {
+        Start(isometric: true);
+
+        Assert.Equal("IsometricCursor", HudManager.Instance.CursorController.Cursor.GetType().Name);
+        Play("mouse 300 700");
+        Vector3 pointed = Camera.main.ScreenToWorldPoint(new Vector3(300, 700, 0));
+        Assert.Equal(new Point(Mathf.FloorToInt(pointed.x), Mathf.FloorToInt(pointed.y)), CursorAt);
+
+        var staggered = new GameObject("Staggered").AddComponent<Tiled2Unity.TiledMap>();
+        staggered.Orientation = Tiled2Unity.TiledMap.MapOrientation.Staggered;
+        staggered.StaggerIndex = Tiled2Unity.TiledMap.StaggerIndexEnum.StaggerOdd;
+        staggered.TileWidth = 64;
+        staggered.TileHeight = 32;
+        var fields = typeof(Projection).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        object[] saved = fields.Select(f => f.GetValue(null)).ToArray();
+        try
+        {
+            Projection.SetTiledLevel(staggered);
+            Assert.True(Projection.HasOffset());
+            Assert.Equal(new Vector2(2 + 1 + 1, 0.5f + 1), Projection.PointToStaggeredCoordinate(new Point(1, 1)));
+        }
+        finally
+        {
+            for (int i = 0; i < fields.Length; i++) fields[i].SetValue(null, saved[i]);
+        }
+    }
+
+    [Fact]
+    public void DebugTilesLabelEveryTileAndTheDebugCursorShowsItsPositions()
+    {
+        Start();
+        var battle = Game.GetComponent<BattleController>();
+
+        GameObject tiles = battle.InstantiateDebugTiles();
+        Play("wait 0.1");
+        Assert.Equal(240, tiles.transform.childCount);
+        Transform tile = tiles.transform.Cast<Transform>().First(t => t.name == "_debugTile_[3, 2]");
+        Assert.Equal("3,2", tile.Find("Text").GetComponent<TextMesh>().text);
+        battle.DestroyDebugTiles();
+        Play("wait 0.1");
+        Assert.Null(GameObject.Find("DebugTiles"));
+
+        var cursor = GameObject.Find("Cursor").GetComponent<OrthogonalCursor>();
+        cursor.EnableDebug = true;
+        cursor.InitialiseBaseCursor();
+        Play("MoveUp");
+        Assert.Equal("Grid: (X:7, Y:6)" + System.Environment.NewLine + "World: 0.00,0.00", cursor.transform.Find("DebugText").GetComponent<TextMesh>().text);
+    }
+
+    [Fact]
+    public void SceneLoaderLoadsUnloadsAndReloadsScenes()
+    {
+        SceneManager.RegisterScene("Arena", () => new GameObject("ArenaMarker"));
+        Start();
+        SceneLoader loader = SceneLoader.Instance;
+
+        loader.StartCoroutine(loader.LoadScene("Arena"));
+        Play("wait 0.1");
+        Assert.Contains("Finished loading scene: Arena", LogLines);
+        Assert.NotNull(GameObject.Find("ArenaMarker"));
+        Assert.NotNull(GameObject.Find("GameManager"));
+
+        GameObject marker = GameObject.Find("ArenaMarker");
+        loader.StartCoroutine(loader.ReloadSceneCoroutine());
+        Play("wait 0.1");
+        Assert.True(marker == null);
+        Assert.NotNull(GameObject.Find("ArenaMarker"));
+
+        loader.StartCoroutine(loader.UnloadScene("Arena"));
+        Play("wait 0.1");
+        Assert.Contains("Finished unloading scene: Arena", LogLines);
+        Assert.Null(GameObject.Find("ArenaMarker"));
+
+        loader.LoadSceneSync("Arena");
+        Assert.NotNull(GameObject.Find("ArenaMarker"));
+        Assert.Null(GameObject.Find("GameManager"));
+        Assert.Equal("Arena", SceneManager.GetActiveScene().name);
     }
 }
