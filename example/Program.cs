@@ -21,7 +21,7 @@ public static class Program
         while (!quit && (line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
-            if (line == "dump") DebugDump.Dump(); else Commands.Execute(line);
+            Commands.Execute(line);
         }
     }
 }
