@@ -138,6 +138,8 @@ public class JobTests : Battle
         Assert.Equal((float)raider.Stats.HP / raider.InitialStats.HP, raider.transform.parent.Find("HealthBar/Background/Bar").GetComponent<Image>().fillAmount);
         Assert.Equal("player2_Raider", Active.name);
 
+        HudManager.Instance.ShowDamage(0, Vector3.zero);
+        Assert.Contains(Object.FindObjectsOfType(typeof(FallingTextEffect)), t => ((FallingTextEffect)t).Text.text == "Miss!");
         raider.Stats.HP = 1;
         Play("EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn", "EndTurn");
         Assert.Equal("player1_Brawler", Active.name);
@@ -267,9 +269,11 @@ public class SkillJobTests : Battle
     {
         Start();
         EndTurnsUntil("player1_Grenadier");
-        BasicUnit raider = Unit("player2_Raider"), sapper = Unit("player2_Sapper");
+        BasicUnit raider = Unit("player2_Raider"), sapper = Unit("player2_Sapper"), broadcaster = Unit("player2_Broadcaster");
         raider.ChangePosition(new Point(6, 5));
         sapper.ChangePosition(new Point(5, 6));
+        broadcaster.ChangePosition(new Point(4, 5));
+        Game.Level.TerrainInfo[4, 5].evasionRate = 100;
 
         Play("Accept", "click Skills_btn", "click Grenade (6 SP)");
         Assert.Equal(13, GameObject.Find("ReachTiles").transform.childCount);
@@ -279,6 +283,7 @@ public class SkillJobTests : Battle
 
         Assert.True(raider.Stats.HP < raider.InitialStats.HP);
         Assert.True(sapper.Stats.HP < sapper.InitialStats.HP);
+        Assert.Equal(broadcaster.InitialStats.HP, broadcaster.Stats.HP);
     }
 
     [Fact]
@@ -526,6 +531,21 @@ public class FlowJobTests : Battle
         CursorTo(raider.position.x + 1, raider.position.y);
         Play("Accept", "click EndTurn_btn");
         Assert.True(brawler.Stats.HP < brawler.InitialStats.HP);
+    }
+
+    [Fact]
+    public void ComputerPlayerMovesAtRandomWhenNoEnemyCanBeReached()
+    {
+        Start(aiPlayer: true);
+        Unit("player2_Raider").ChangePosition(new Point(11, 8));
+        Unit("player2_Sapper").ChangePosition(new Point(11, 9));
+        Unit("player2_Juggernaut").ChangePosition(new Point(11, 7));
+
+        Play("EndTurn");
+
+        Assert.Contains("Argggh! Couldn´t find a path dude :/. Moving randomly.", LogLines);
+        Assert.Equal(new Point(11, 8), Unit("player2_Raider").position);
+        Assert.Equal("player1_Streamer", Active.name);
     }
 
     [Fact]

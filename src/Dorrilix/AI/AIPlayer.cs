@@ -96,8 +96,8 @@ namespace Dorrilix.AI {
 
         private BasicUnit DetectClosestUnit(List<GameObject> units) {
             BasicUnit target = null;
-            // 9999 is the unreachable sentinel. A neighbor costing 9999 is never chosen, and null
-            // is returned when nothing is cheaper.
+            // 9999 is the unreachable sentinel. A neighbor costing 9999 is taken only while no target
+            // is set, so the first unit is returned when none can be reached.
             int smallestCost = 9999;
             foreach (GameObject u in units) {
                 BasicUnit unit = u.GetComponent<BasicUnit>();
@@ -108,7 +108,7 @@ namespace Dorrilix.AI {
                 foreach (Point n in neighbors) {
                     // Each neighbor must lie inside the bounds of movementCosts.
                     int cost = movementCosts[n.x, n.y];
-                    if (cost < smallestCost) {
+                    if (cost < smallestCost || target == null) {
                         smallestCost = cost;
                         target = unit;
                     }

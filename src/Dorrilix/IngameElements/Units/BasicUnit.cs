@@ -840,7 +840,7 @@ namespace Dorrilix.IngameElements.Units
                 // Only the terrain evasion is passed here; the local targetEvasionRate of 3 and
                 // damageValue are never read by CalculatePhysicalDamage, which uses
                 // Stats.physicalAttack.
-                var damage = this.CalculatePhysicalDamage(unit, damageValue, criticalChance, 40, targetEvasionRate);
+                var damage = this.CalculatePhysicalDamage(unit, damageValue, criticalChance, 40, targetEvasionRate2);
                 hudManager.ShowDamage(damage, unit.transform.position);
                 if (damage > 0)
                 {
