@@ -187,7 +187,6 @@ namespace UnityEngine
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public Component GetComponentInParent(Type type) { return go.GetComponentInParent(type); }
-        public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -203,8 +202,6 @@ namespace UnityEngine
         internal bool started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
     }

@@ -16,7 +16,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded { get; internal set; }
     }
 
     public static class SceneManager
@@ -33,13 +32,12 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene()
         {
-            string name = loaded.FirstOrDefault();
-            return new Scene { name = name, isLoaded = name != null };
+            return new Scene { name = loaded.FirstOrDefault() };
         }
 
         public static Scene GetSceneByName(string name)
         {
-            return new Scene { name = loaded.Contains(name) ? name : null, isLoaded = loaded.Contains(name) };
+            return new Scene { name = loaded.Contains(name) ? name : null };
         }
 
         /// <summary>

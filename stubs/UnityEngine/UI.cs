@@ -90,9 +90,7 @@ namespace UnityEngine.UI
         public bool interactable = true;
         public Navigation navigation;
 
-        public static Selectable selected { get; private set; }
-
-        public void Select() { selected = this; }
+        public void Select() { }
     }
 
     public class Button : Selectable
