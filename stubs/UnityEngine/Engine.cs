@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly List<Object> toDestroy = new List<Object>();
         static readonly List<Action> endOfFrameActions = new List<Action>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<Type, int> executionOrders = new Dictionary<Type, int>();
 
         public static int FrameCount { get; private set; }
 
@@ -80,8 +81,13 @@ namespace UnityEngine
 
         static int ExecutionOrder(MonoBehaviour behaviour)
         {
-            var attribute = (DefaultExecutionOrder)behaviour.GetType().GetCustomAttribute(typeof(DefaultExecutionOrder), true);
-            return attribute == null ? 0 : attribute.order;
+            Type type = behaviour.GetType();
+            if (!executionOrders.TryGetValue(type, out int order))
+            {
+                var attribute = (DefaultExecutionOrder)type.GetCustomAttribute(typeof(DefaultExecutionOrder), true);
+                order = executionOrders[type] = attribute == null ? 0 : attribute.order;
+            }
+            return order;
         }
 
         static List<MonoBehaviour> Ordered()
