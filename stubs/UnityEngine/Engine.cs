@@ -405,13 +405,7 @@ namespace UnityEngine
                 if (pair.Key is Component source && !(source is Transform)) CopyFields(source, pair.Value, map);
             }
             copy.name = original.name + "(Clone)";
-            if (!buildingScene)
-            {
-                foreach (MonoBehaviour b in Ordered().Where(b => !b.awoken && b.gameObject.activeInHierarchy && IsUnder(b.transform, copy.transform)))
-                {
-                    Awake(b);
-                }
-            }
+            Activated(copy);
             return copy;
         }
 
