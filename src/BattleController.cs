@@ -245,6 +245,7 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
         isActionPhase = false;
         isPreparingAoe = false;
         DestroySkillAreaTiles();
+        DestroyReachTiles();
         ShowActionsMenu();
     }
 

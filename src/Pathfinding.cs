@@ -48,8 +48,9 @@ public static class Pathfinding {
 
 
     /// <summary>
-    /// Expects distanceCostsMap from CalculateDistanceCostsMap for the same origin. Neighbours are
-    /// queued with the cost already reached at the tile they are entered from.
+    /// Expects distanceCostsMap from CalculateDistanceCostsMap for the same origin. Tiles are
+    /// expanded in the order of their own cost, so each tile is first entered from its cheapest
+    /// neighbour, which stays its predecessor.
     /// </summary>
     public static Queue<Point> CalculateUnitPath(Point origin, Point destiny, int[,] distanceCostsMap, int unitTileMovement = -1) {
         var path = new List<Point>();
@@ -80,9 +81,9 @@ public static class Pathfinding {
             var neighbors = GetNeighbors(activePoint);
             for (int i = 0; i < neighbors.Count; i++) {
                 var point = neighbors[i];
-                var cost = distanceCostsMap[activePoint.x, activePoint.y];
+                var cost = distanceCostsMap[point.x, point.y];
 
-                if (!tilesMap[point.x, point.y] || cost < distanceCostsMap[point.x, point.y]) {
+                if (!tilesMap[point.x, point.y]) {
                     tilesMap[point.x, point.y] = true;
                     queue.Enqueue(point, cost);
                     pathTiles[point.x, point.y] = activePoint;

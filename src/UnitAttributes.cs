@@ -79,9 +79,7 @@ public class UnitAttributes : MonoBehaviour, IUnitAttributes
         if(classes.Any("Flying".Contains))
         {
             Stats.canCrossWater = true;
-            // This writes to the snapshot that SaveInitialStats replaces straight afterwards in
-            // Awake.
-            initialStats.canFly = true;
+            Stats.canFly = true;
         }
 
         if(classes.Any("Maritime".Contains))

@@ -275,7 +275,10 @@ public class SkillJobTests : Battle
         broadcaster.ChangePosition(new Point(4, 5));
         Game.Level.TerrainInfo[4, 5].evasionRate = 100;
 
-        Play("Accept", "click Skills_btn", "click Grenade (6 SP)");
+        Play("Accept", "click Skills_btn", "click Grenade (6 SP)", "Cancel");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("ReachAreaTileGroup"));
+        Play("click Skills_btn", "click Grenade (6 SP)");
+        Assert.Single(GameObject.FindGameObjectsWithTag("ReachAreaTileGroup"));
         Assert.Equal(13, GameObject.Find("ReachTiles").transform.childCount);
         Play("MoveUp", "MoveUp", "MoveUp", "MoveUp");
         Assert.Equal(new Point(5, 5), CursorAt);

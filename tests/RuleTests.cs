@@ -36,6 +36,7 @@ public class UnitRuleTests : Battle
 
         Assert.True(brawler.Stats.canWade);
         Assert.True(Unit("player1_Streamer").Stats.canCrossWater);
+        Assert.True(Unit("player1_Streamer").Attributes.InitialStats.canFly && Unit("player1_Streamer").Stats.canFly);
         Assert.True(Unit("player2_Broadcaster").Stats.canCrossWater);
         Assert.False(Unit("player1_Tank").Stats.canCrossWater);
 
@@ -63,6 +64,27 @@ public class UnitRuleTests : Battle
         brawler.Stats.SP = 18;
         brawler.RecoverSkillPoints();
         Assert.Equal(20, brawler.Stats.SP);
+    }
+
+    [Fact]
+    public void EveryPathInReachStepsThroughTheCheapestNeighbours()
+    {
+        Start();
+        var tiles = Enumerable.Range(0, Game.Level.Width * Game.Level.Height).Select(i => new Point(i % Game.Level.Width, i / Game.Level.Width)).ToList();
+
+        foreach (BasicUnit unit in new[] { Unit("player1_Brawler"), Unit("player2_Raider") })
+        {
+            foreach (Point origin in tiles.Where(t => Game.Level.UnitsInfo[t.x, t.y] == null))
+            {
+                int[,] costs = Pathfinding.CalculateDistanceCostsMap(origin, unit);
+                foreach (Point destiny in tiles.Where(t => t != origin && costs[t.x, t.y] <= unit.Stats.tileMovement))
+                {
+                    Point[] path = Pathfinding.CalculateUnitPath(origin, destiny, costs).ToArray();
+                    Assert.All(path.Skip(1), (step, i) => Assert.Equal(Pathfinding.GetNeighbors(step).Min(n => costs[n.x, n.y]), costs[path[i].x, path[i].y]));
+                }
+            }
+        }
+        Assert.Equal(4, Pathfinding.CalculateDistanceCostsMap(new Point(5, 7), Unit("player1_Streamer"))[7, 9]);
     }
 
     [Fact]
