@@ -80,10 +80,16 @@ public class AreaTests
         return unit;
     }
 
+    class ChargeProbe : ChargeArea
+    {
+        public int[,] Map;
+        public override int[,] GetPathFindingMap(BasicUnit unit) { return Map; }
+    }
+
     [Fact]
     public void ChargeFollowsAStraightLineAndPushesOnlyIntoAFreeTile()
     {
-        var charge = new GameObject("Charge").AddComponent<ChargeArea>();
+        var charge = new GameObject("Charge").AddComponent<ChargeProbe>();
         charge.MovingTowards = Orientation.east;
         BasicUnit caster = UnitAt(1, 1), target = UnitAt(4, 1);
         var map = new int[6, 3];
@@ -93,7 +99,13 @@ public class AreaTests
         Assert.Throws<System.Exception>(() => charge.GetStraightLinePath(caster, UnitAt(4, 2), map));
         Assert.False(charge.CheckTargetCanBeMoved(target, map));
         Assert.True(charge.CheckTargetCanBeMoved(UnitAt(3, 1), map));
+        Assert.False(charge.CheckTargetCanBeMoved(UnitAt(5, 1), map));
         Assert.True(charge.CheckTargetCanBeReached(charge.GetStraightLinePath(caster, target, map), map));
         Assert.False(charge.CheckTargetCanBeReached(new Queue<Point>(new[] { new Point(4, 1), new Point(5, 1) }), map));
+
+        charge.Map = new int[6, 3];
+        charge.Caster = caster;
+        charge.Targets = new List<BasicUnit> { UnitAt(5, 1), target };
+        Assert.Same(target, charge.GetChargeTarget());
     }
 }

@@ -209,14 +209,17 @@ public class SkillJobTests : Battle
         Start();
         BasicUnit raider = Unit("player2_Raider"), sapper = Unit("player2_Sapper");
         sapper.ChangePosition(new Point(11, 6));
+        raider.Stats.HP = 1;
 
         CursorTo(11, 5);
         Play("Accept", "click Skills_btn", "click Barrage (6 SP)", "Accept");
 
-        Assert.True(raider.Stats.HP < raider.InitialStats.HP);
+        Assert.True(raider == null);
         Assert.True(sapper.Stats.HP < sapper.InitialStats.HP);
         Assert.Equal(20 - 6, Unit("player1_Brawler").Stats.SP);
-        Assert.Equal("player2_Raider", Active.name);
+        Assert.Equal("player1_Streamer", Active.name);
+        Play("EndTurn");
+        Assert.Equal("player2_Broadcaster", Active.name);
     }
 
     [Fact]
@@ -225,12 +228,13 @@ public class SkillJobTests : Battle
         Start();
         BasicUnit brawler = Active, raider = Unit("player2_Raider");
 
-        CursorTo(10, 5);
+        CursorTo(8, 5);
         Play("Accept", "click Skills_btn", "click Charge (5 SP)", "MoveRight", "Accept");
 
-        Assert.Equal(new Point(11, 5), brawler.position);
+        Assert.Equal(new Vector3(11, 5, 0), brawler.transform.position);
         Assert.Equal(new Point(13, 5), raider.position);
         Assert.True(raider.Stats.HP < raider.InitialStats.HP);
+        Assert.Equal("player2_Raider", Active.name);
     }
 
     [Fact]

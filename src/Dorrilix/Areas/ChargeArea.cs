@@ -30,14 +30,14 @@ namespace Dorrilix.Areas
         }
 
         /// <summary>
-        /// Picks the target with the lowest path cost for the caster; a tie keeps the earlier
-        /// target in Targets, and empty Targets gives null.
+        /// Picks the target nearest the caster, the first one along the line; empty Targets gives
+        /// null.
         /// </summary>
         public BasicUnit GetChargeTarget()
         {
             int[,] chargerPathFinding = this.GetPathFindingMap(Caster);
             BasicUnit chargeTarget = this.Targets
-                .OrderBy(t => chargerPathFinding[t.position.x, t.position.y])
+                .OrderBy(t => Vector2.Distance(t.position, this.Caster.position))
                 .FirstOrDefault();
 
             if (chargeTarget != null && this.MovingTowards != Orientation.none)
@@ -60,9 +60,11 @@ namespace Dorrilix.Areas
         public bool CheckTargetCanBeMoved(BasicUnit target, int[,] targetPathMap)
         {
             // The push is possible when the tile one step beyond the target, in the charge
-            // direction, is reachable for the target.
+            // direction, lies inside the level and is reachable for the target.
             Point nextPointAfterTarget = base.NextPointByOrientation(target.position, this.MovingTowards);
-            return !(targetPathMap[nextPointAfterTarget.x, nextPointAfterTarget.y] == 9999);
+            bool insideLevel = nextPointAfterTarget.x >= 0 && nextPointAfterTarget.y >= 0
+                && nextPointAfterTarget.x < targetPathMap.GetLength(0) && nextPointAfterTarget.y < targetPathMap.GetLength(1);
+            return insideLevel && !(targetPathMap[nextPointAfterTarget.x, nextPointAfterTarget.y] == 9999);
         }
 
         public virtual int[,] GetPathFindingMap(BasicUnit unit)

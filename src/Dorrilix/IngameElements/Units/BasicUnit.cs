@@ -208,25 +208,25 @@ namespace Dorrilix.IngameElements.Units
             // it.
             Vector2 currentPosition = new Vector2(Mathf.Round(transform.position.x), Mathf.Round(transform.position.y));
             Vector2 targetPosition = new Vector2(destiny.x, destiny.y);
-            // The loop steps 0.09 per frame on each axis until within 0.025. Steps may overshoot
-            // the exact tile, so MovePathCoroutine rounds the position after the path ends.
+            // The loop steps 0.09 per frame on each axis until within 0.025. The last step on an
+            // axis stops at the tile instead of overshooting it.
             while (Vector2.Distance(currentPosition, targetPosition) >= this.minDistanceError)
             {
                 if (targetPosition.x < currentPosition.x)
                 {
-                    currentPosition.x -= this.movementSpeed;
+                    currentPosition.x -= Math.Min(this.movementSpeed, currentPosition.x - targetPosition.x);
                 }
                 else if (targetPosition.x > currentPosition.x)
                 {
-                    currentPosition.x += this.movementSpeed;
+                    currentPosition.x += Math.Min(this.movementSpeed, targetPosition.x - currentPosition.x);
                 }
                 if (targetPosition.y < currentPosition.y)
                 {
-                    currentPosition.y -= this.movementSpeed;
+                    currentPosition.y -= Math.Min(this.movementSpeed, currentPosition.y - targetPosition.y);
                 }
                 else if (targetPosition.y > currentPosition.y)
                 {
-                    currentPosition.y += this.movementSpeed;
+                    currentPosition.y += Math.Min(this.movementSpeed, targetPosition.y - currentPosition.y);
                 }
                 transform.position = parent.position = currentPosition;
                 yield return null;
@@ -668,19 +668,24 @@ namespace Dorrilix.IngameElements.Units
             this.iTweenHelper.MeleeAttackAnim(attacker, targets[0], time);
             yield return new WaitForSeconds(time);
             //Receive damage and animate receiving damage
+            List<Coroutine> damages = new List<Coroutine>();
             foreach (BasicUnit targetScript in targets.Select(x => x.GetComponent<BasicUnit>()).ToList())
             {
                 var damage = this.CalculatePhysicalDamage(targetScript, Stats.physicalAttack, 10, 15);
                 //Display damage on hud
                 this.hudManager.ShowDamage(damage, targetScript.transform.position);
-                // ApplyDamage is not awaited, so all Barrage targets take damage at the same time
-                // while the attacker's animation goes on.
-                targetScript.ApplyDamage(damage, ReceiveDamageAnimations.squeeze);
+                // All Barrage targets take damage at the same time while the attacker's animation
+                // goes on; the sequence ends once every one of them is done.
+                damages.Add(this.StartCoroutine(targetScript.ApplyDamageCouroutine(damage, ReceiveDamageAnimations.squeeze)));
             }
             //Shaky cam easter egg
             iTween.ShakePosition(CameraManager.Instance.MainCamera.gameObject, iTween.Hash("x", 0.2f, "y", 0.3f, "time", 0.9f));
             this.iTweenHelper.RemoveMeleeRotationAnim(attacker, time);
             yield return new WaitForSeconds(time);
+            foreach (Coroutine damage in damages)
+            {
+                yield return damage;
+            }
         }
 
         /// <summary>
@@ -752,7 +757,7 @@ namespace Dorrilix.IngameElements.Units
                 // updated first. The destination must be inside the level arrays.
                 yield return StartCoroutine(targetScript.MovePathCoroutine(queue));
             }
-            targetScript.ApplyDamage(damage, ReceiveDamageAnimations.shove);
+            yield return this.StartCoroutine(targetScript.ApplyDamageCouroutine(damage, ReceiveDamageAnimations.shove));
             yield return new WaitForSeconds(time);
         }
 
@@ -833,6 +838,7 @@ namespace Dorrilix.IngameElements.Units
             var targetEvasionRate = 3;
             var criticalChance = 25;
             var allTargets = area.Targets;
+            List<Coroutine> damages = new List<Coroutine>();
             for (int i = 0; i < allTargets.Count; i++)
             {
                 var unit = allTargets[i].GetComponent<BasicUnit>();
@@ -844,12 +850,14 @@ namespace Dorrilix.IngameElements.Units
                 hudManager.ShowDamage(damage, unit.transform.position);
                 if (damage > 0)
                 {
-                    // Damage coroutines start without being awaited, so every target animates at
-                    // once and this sequence returns at once.
-                    StartCoroutine(unit.GetComponent<BasicUnit>().ApplyDamageCouroutine(damage, ReceiveDamageAnimations.squeeze));
+                    // Every target animates at once; the sequence ends once all of them are done.
+                    damages.Add(StartCoroutine(unit.GetComponent<BasicUnit>().ApplyDamageCouroutine(damage, ReceiveDamageAnimations.squeeze)));
                 }
             }
-            yield break;
+            foreach (Coroutine damage in damages)
+            {
+                yield return damage;
+            }
         }
 
         /// <summary>
