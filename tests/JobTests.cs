@@ -374,6 +374,13 @@ public class SkillJobTests : Battle
         Play("Accept", "click Skills_btn", "click Character Focus (4 SP)", "MoveRight", "MoveRight", "MoveDown", "MoveDown", "Accept");
         Assert.Contains("Applied Propaganda Effect CharacterFocus for 4 turns!", LogLines);
         Assert.Equal(4f + 0.2f, Score.GetWarfareModifiersFromUnitEffects(brawler.Attributes.GetPropagandaEffects()), 3);
+
+        EndTurnsUntil("player2_Broadcaster");
+        Play("Accept", "click Skills_btn", "click Warstream (8 SP)", "Accept");
+        EndTurnsUntil("player1_Streamer");
+        Play("Accept", "click Skills_btn", "click Sniffing (2 SP)", "MoveRight", "MoveUp", "Accept");
+        Assert.Contains(streamer, ((WarstreamerUnit)Unit("player2_Broadcaster")).Warstream.Targets);
+        Assert.Contains(LogLines, l => l.StartsWith("Target's warstream has 2 units. There are 1 enemy units"));
     }
 }
 

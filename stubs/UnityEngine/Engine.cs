@@ -312,7 +312,11 @@ namespace UnityEngine
 
         static void Finish(Routine r)
         {
-            if (!routines.Remove(r)) return;
+            if (routines.Remove(r)) Ended(r);
+        }
+
+        static void Ended(Routine r)
+        {
             endOfFrame.Remove(r);
             r.Handle.isDone = true;
             foreach (Routine waiter in routines.Where(w => w.Waiting == r.Handle).ToList())
@@ -377,11 +381,16 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys at once every object of the scenes the filter names.
+        /// Destroys at once every object of the scenes the filter names. Their coroutines end
+        /// first, so none of them is resumed while the scene goes.
         /// </summary>
         internal static void DestroyScenes(Func<string, bool> sceneFilter)
         {
-            foreach (GameObject go in objects.Where(g => g.transform.parent == null && sceneFilter(g.sceneName)).ToList())
+            List<GameObject> roots = objects.Where(g => g.transform.parent == null && sceneFilter(g.sceneName)).ToList();
+            List<Routine> unloaded = routines.Where(r => roots.Any(g => IsUnder(r.Owner.transform, g.transform))).ToList();
+            routines.RemoveAll(unloaded.Contains);
+            unloaded.ForEach(Ended);
+            foreach (GameObject go in roots)
             {
                 DestroyNow(go);
             }

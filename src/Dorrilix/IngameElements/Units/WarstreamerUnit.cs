@@ -142,7 +142,7 @@ namespace Dorrilix.IngameElements.Units
 
             else
             {
-                analysisStr += $"Target's warstream has {enemyWarstreamUnits.Count()} units.";
+                analysisStr += $"Target's warstream has {warstreamUnitCount} units.";
                 if(enemyWarstreamUnits.Count() > 0)
                 {
                     analysisStr += $" There are {enemyWarstreamUnits.Count()} enemy units in the warstream! Let's see what we've got...";
