@@ -433,7 +433,7 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
             isPreparingAoe = false;
             yield return activeUnit.SkillOnArea(area, skill);
             EndTurnAction();
-        } else if (skill.Name == "Warstream") {
+        } else if (skill.Name == "Warstream" && enoughSp) {
             isPreparingAoe = false;
             yield return activeUnit.SkillOnArea(area, skill);
             EndTurnAction();

@@ -40,6 +40,7 @@ public class JobTests : Battle
             menu.Find("SkillsPanel/SkillsSubmenu").Cast<Transform>().Select(b => b.GetChild(0).GetComponent<Text>().text));
         Assert.Equal("P1 Score: 0", Label("Score/Player1Score/Score").text);
         Assert.Equal("P2 Score: 0", Label("Score/Player2Score/Score").text);
+        Assert.DoesNotContain(LogLines, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -301,7 +302,12 @@ public class SkillJobTests : Battle
         var streamer = (WarstreamerUnit)Active;
         BasicUnit brawler = Unit("player1_Brawler");
 
+        streamer.Stats.SP = 7;
         Play("Accept", "click Skills_btn", "click Warstream (8 SP)", "Accept");
+        Assert.Contains(" And unit doesn't have the required skill points!", LogLines);
+        Assert.True(streamer.Warstream == null);
+        streamer.Stats.SP = streamer.InitialStats.SP;
+        Play("Accept");
         Assert.NotNull(streamer.Warstream);
         Assert.Contains(streamer, brawler.StreamedBy);
         Assert.Contains(brawler, streamer.Warstream.Targets);
@@ -598,12 +604,14 @@ public class FlowJobTests : Battle
         BasicUnit raider = Unit("player2_Raider");
         raider.ChangePosition(new Point(8, 5));
         raider.Stats.HP = 1;
+        Game.GetComponent<Dorrilix.Score.ScoreController>().WeightedRatioHistory = new System.Collections.Generic.Queue<float[]>(Enumerable.Repeat(new[] { 0.9f, 0.5f }, 5));
 
         Play("Attack");
         CursorTo(8, 5);
         Play("Accept");
 
         Assert.Contains("player1 won!!! Congratulations on their Domination victory.", LogLines);
+        Assert.Single(LogLines, l => l.Contains("won!!!"));
         Assert.Equal(2, LogLines.Count(l => l == "Battle Starts!!"));
     }
 }

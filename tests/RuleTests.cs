@@ -181,6 +181,11 @@ public class ScoreRuleTests : Battle
 
         score.WeightedRatioHistory = new Queue<float[]>(Enumerable.Repeat(new[] { 0.2f, 0.2f }, 4));
         Assert.False(score.AnyPlayerOverScoreAndTurnThreshold());
+
+        score.VictoryOverThresholdTurns = 1;
+        score.WeightedRatioHistory = new Queue<float[]>(new[] { new[] { 0.5f, 0.5f } });
+        Play("EndTurn");
+        Assert.Single(score.WeightedRatioHistory);
     }
 }
 

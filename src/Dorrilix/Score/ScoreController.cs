@@ -96,9 +96,7 @@ namespace Dorrilix.Score
             }
             else
             {
-                // Clears the game manager reference, not the hud manager, when the hud lookup
-                // fails.
-                gameManager = null;
+                hudManager = null;
                 Debug.LogWarning("Couldn't reference Hud Manager.");
             }
         }
@@ -359,14 +357,14 @@ namespace Dorrilix.Score
         /// </summary>
         public void AddWeightedRatioToHistory(int turnNumber, GameScore currentScore)
         {
+            // The initial previous ratio is 0.5 0.5 if this is the start of the game.
+            float[] previousScoreRatio =
+                turnNumber == 1 ? new[] { 0.5f, 0.5f } : GetRecentWeightedRatios().Last();
+
             if (WeightedRatioHistory.Count >= VictoryOverThresholdTurns)
             {
                 WeightedRatioHistory.Dequeue();
             }
-
-            // The initial previous ratio is 0.5 0.5 if this is the start of the game.
-            float[] previousScoreRatio =
-                turnNumber == 1 ? new[] { 0.5f, 0.5f } : GetRecentWeightedRatios().Last();
 
             // Each entry is {propaganda ratio, warfare ratio} from player 1's side, each limited
             // to MaxRatioChange away from the previous entry.

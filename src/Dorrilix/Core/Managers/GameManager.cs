@@ -135,15 +135,14 @@ namespace Dorrilix.Core.Managers
         public void CheckVictoryConditions()
         {
             // The winner by domination is the player of the unit acting at the moment. The score
-            // check below still runs after this branch.
+            // check runs only when no side has been wiped out.
             if (!BothPlayersHaveUnits())
             {
                 string winner = GetActiveUnit().GetComponent<IngameElements.Units.BasicUnit>().PlayerType.ToString();
                 string victoryType = "Domination";
                 EndGame(winner, victoryType);
             }
-
-            if (ScoreController.AnyPlayerOverScoreAndTurnThreshold())
+            else if (ScoreController.AnyPlayerOverScoreAndTurnThreshold())
             {
                 var scoreVictoryValues = ScoreController.GetScoreVictoryValues();
                 string winner = scoreVictoryValues.Item1;
