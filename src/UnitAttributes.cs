@@ -258,10 +258,9 @@ public class UnitAttributes : MonoBehaviour, IUnitAttributes
 
         if (spToRecover + Stats.SP >= InitialStats.SP)
         {
+            int spRecovered = InitialStats.SP - Stats.SP;
             Stats.SP = InitialStats.SP;
-            // Stats.SP already equals InitialStats.SP here, so the return value is always the full
-            // 7-style amount, not the points actually gained.
-            return spToRecover - (InitialStats.SP - Stats.SP);
+            return spRecovered;
         }
         else
         {

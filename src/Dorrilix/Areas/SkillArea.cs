@@ -100,8 +100,10 @@ namespace Dorrilix.Areas {
             }
 
             // Reset previous outlines
-            foreach (BasicUnit target in Targets) {
-                ResetOutline(target);
+            if (Targets != null) {
+                foreach (BasicUnit target in Targets) {
+                    ResetOutline(target);
+                }
             }
         }
 
@@ -168,12 +170,10 @@ namespace Dorrilix.Areas {
 
         public void UpdateCurrentTiles() {
 
-            // Only single-tile areas are moved onto the cursor here. Larger areas keep their
-            // Tiles, and only their transform follows the cursor.
-            if (Tiles.Count == 1) {
-                Origin = Cursor.Position;
-                Tiles = new List<Point>() { new Point(Cursor.Position.x, Cursor.Position.y) };
-            }
+            // The tiles move with the transform: each is shifted by the cursor's offset from the
+            // origin, and the cursor becomes the new origin.
+            Tiles = ApplyCursorOffsetToArea();
+            Origin = Cursor.Position;
         }
 
         /// <summary>
