@@ -13,6 +13,7 @@ public class AscendingTextEffect : MonoBehaviour
     {
         this.Text.text = zText;
         this.Text.color = color;
+        this.Text.CrossFadeAlpha(1f, 0f, true);
 
         transform.position = origin;
 
@@ -28,8 +29,8 @@ public class AscendingTextEffect : MonoBehaviour
     {
         yield return new WaitForSeconds(messageTime);
 
-        // CrossFadeAlpha changes the canvas renderer's alpha, not Text.color, so a reused object
-        // may need its alpha restored before it is shown again.
+        // CrossFadeAlpha changes the canvas renderer's alpha, not Text.color, so DoAnimation
+        // restores it before a reused object is shown again.
         GetComponent<AscendingTextEffect>().Text.CrossFadeAlpha(0f, fadeTime, true); 
 
         yield return new WaitForSeconds(fadeTime);

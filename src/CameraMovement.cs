@@ -64,6 +64,10 @@ public class CameraMovement : MonoBehaviour
     /// </summary>
     private Vector3 SmoothVelocity;
     /// <summary>
+    /// The recenter movement in progress
+    /// </summary>
+    private Coroutine smoothMove;
+    /// <summary>
     /// The main camera
     /// </summary>
     private Camera mainCamera;
@@ -73,9 +77,6 @@ public class CameraMovement : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        // Screen size is read once, so edge detection does not follow later window resizes.
-        screenWidth = Screen.width;
-        screenHeight = Screen.height;
         SmoothVelocity = Vector3.zero;
     }
 
@@ -93,6 +94,9 @@ public class CameraMovement : MonoBehaviour
     /// Moves the camera when the mouse is near an edge of the screen
     /// </summary>
     public void MoveCameraOnMouseEdge() {
+        // The screen size is read on every call, so edge detection follows window resizes.
+        screenWidth = Screen.width;
+        screenHeight = Screen.height;
         // Each axis is tested and applied separately, so a move blocked on one axis still lets the
         // other move. Z is forced to -1.
         if (Input.mousePosition.x > screenWidth - EdgeBoundary) {
@@ -126,7 +130,10 @@ public class CameraMovement : MonoBehaviour
     /// </summary>
     /// <param name="targetPosition">The position of the destination (target)</param>
     public void SmoothMoveTowards(Vector3 targetPosition) {
-        StartCoroutine(SmoothMoveTowardsCoroutine(targetPosition));
+        if (smoothMove != null) {
+            StopCoroutine(smoothMove);
+        }
+        smoothMove = StartCoroutine(SmoothMoveTowardsCoroutine(targetPosition));
     }
 
     public void MoveTowards(float axisValue, string axis) {
@@ -141,12 +148,11 @@ public class CameraMovement : MonoBehaviour
     }
 
     public IEnumerator SmoothMoveTowardsCoroutine(Vector3 targetPosition) {
-        float time = 0;
-        // The move only runs while the camera starts inside bounds. Time advances by
-        // fixedDeltaTime per frame, so the duration depends on the fixed step, not frame time.
-        while(time < SmoothTime && IsWithinCameraMapBoundaries(mainCamera.transform.position)) {
-            Vector3 destination = Vector3.SmoothDamp(mainCamera.transform.position, new Vector3(targetPosition.x, targetPosition.y, -1), ref SmoothVelocity, SmoothTime);
-            time += Time.fixedDeltaTime;
+        Vector3 target = new Vector3(targetPosition.x, targetPosition.y, -1);
+        // The move only runs while the camera starts inside bounds, and goes on until the camera
+        // reaches the target.
+        while(mainCamera.transform.position != target && IsWithinCameraMapBoundaries(mainCamera.transform.position)) {
+            Vector3 destination = Vector3.SmoothDamp(mainCamera.transform.position, target, ref SmoothVelocity, SmoothTime);
 
             if (IsWithinCameraMapBoundaries(destination)) {
                 mainCamera.transform.position = destination;
@@ -158,6 +164,7 @@ public class CameraMovement : MonoBehaviour
                 yield break;
             }
         }
+        SmoothVelocity = Vector3.zero;
     }
 
     /// <summary>

@@ -81,14 +81,6 @@ public abstract class PersistentSingleton<T> : MonoBehaviour where T : MonoBehav
     {
         applicationIsQuitting = true;
     }
-
-    /// <summary>
-    /// Destroying any instance, including a duplicate, clears the quitting flag.
-    /// </summary>
-    public void OnDestroy()
-    {
-        applicationIsQuitting = false;
-    }
     #endregion
 
     #region "Base class methods"
@@ -97,16 +89,16 @@ public abstract class PersistentSingleton<T> : MonoBehaviour where T : MonoBehav
     {
         lock (_lock)
         {
-            if (_instance == null)
+            if (_instance == null || _instance == this)
             {
                 _instance = this as T;
                 _instance.gameObject.name = typeof(T).ToString();
                 _instance.gameObject.tag = "PersistentSingleton";
                 DontDestroyOnLoad(_instance.gameObject);
             } else {
-                // The duplicate is destroyed, but InitializeOnAwake below still runs on it in the
-                // same frame.
+                // The duplicate is destroyed without running InitializeOnAwake.
                 Destroy(gameObject);
+                return;
             }
         }
 

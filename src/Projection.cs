@@ -15,8 +15,7 @@ public static class Projection {
     private static TiledMap tiledLevel;
 
     /// <summary>
-    /// The offsets accumulate: each call on a staggered-odd map adds 1 to both, and nothing here
-    /// resets them.
+    /// A staggered-odd map sets both offsets to 1; any other map clears them.
     /// </summary>
     public static void SetTiledLevel(TiledMap map) {
         tiledLevel = map;
@@ -25,9 +24,13 @@ public static class Projection {
             tiledLevel.StaggerIndex == TiledMap.StaggerIndexEnum.StaggerOdd)
         {
             offsetsActive = true;
-            offSetX += 1;
-            offSetY += 1;
-		}
+            offSetX = 1;
+            offSetY = 1;
+		} else {
+            offsetsActive = false;
+            offSetX = 0;
+            offSetY = 0;
+        }
     }
 
     public static bool HasOffset() {

@@ -79,14 +79,6 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         applicationIsQuitting = true;
     }
-
-    /// <summary>
-    /// Destroying any instance, including a duplicate, clears the quitting flag.
-    /// </summary>
-    public void OnDestroy()
-    {
-        applicationIsQuitting = false;
-    }
     #endregion
 
     #region "Base class methods"
@@ -95,14 +87,15 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         lock (_lock)
         {
-            if (_instance == null)
+            if (_instance == null || _instance == this)
             {
                 _instance = this as T;
                 _instance.gameObject.name = GetTypeName(typeof(T));
                 _instance.gameObject.tag = "Singleton";
             } else {
-                // The duplicate is destroyed, but InitializeOnAwake below still runs on it.
+                // The duplicate is destroyed without running InitializeOnAwake.
                 Destroy(gameObject);
+                return;
             }
         }
 

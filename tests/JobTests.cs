@@ -328,6 +328,9 @@ public class SkillJobTests : Battle
         Play("EndTurn");
         Assert.Equal(1, streamer.Warstream.Length);
         Assert.True(Score.Score.PlayerScores[0].PropagandaPoints > 0);
+        HudManager.Instance.ShowPropagandaIncrease(5, streamer.transform.position, PlayerType.player1);
+        var risingText = (AscendingTextEffect)Object.FindObjectOfType(typeof(AscendingTextEffect));
+        Assert.Equal(1f, typeof(Graphic).GetField("alpha", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(risingText.Text));
 
         CursorTo(5, 8);
         Play("Accept");
@@ -522,7 +525,7 @@ public class FlowJobTests : Battle
         Assert.InRange(camera.position.y, 4.5f, 4.675f);
 
         Play("EndTurn");
-        Assert.True(camera.position.x > 9f);
+        Assert.Equal(new Vector3(Active.position.x, Active.position.y, -1), camera.position);
 
         var fitted = new GameObject("FittedCamera");
         fitted.AddComponent<Camera>();
@@ -637,6 +640,7 @@ public class ViewJobTests : Battle
         object[] saved = fields.Select(f => f.GetValue(null)).ToArray();
         try
         {
+            Projection.SetTiledLevel(staggered);
             Projection.SetTiledLevel(staggered);
             Assert.True(Projection.HasOffset());
             Assert.Equal(new Vector2(2 + 1 + 1, 0.5f + 1), Projection.PointToStaggeredCoordinate(new Point(1, 1)));

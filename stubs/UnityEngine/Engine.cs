@@ -249,6 +249,12 @@ namespace UnityEngine
             return handle;
         }
 
+        internal static void StopCoroutine(Coroutine handle)
+        {
+            Routine routine = routines.FirstOrDefault(r => r.Handle == handle);
+            if (routine != null) Finish(routine);
+        }
+
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Routine r in routines.Where(r => r.Owner == (Object)owner).ToList()) Finish(r);
