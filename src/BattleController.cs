@@ -300,7 +300,6 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
     }
 
     public int[,] GetUnitDistanceCostMap(BasicUnit unit = default(BasicUnit)) {
-        ILevel level = gameManager.Level;
         Point originalPosition;
         if (unit) {
             originalPosition = unit.position;
@@ -483,14 +482,14 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
     public List<Point> GetCurrentMovementTiles(Point origin, int unitTileMovement, int[,] distanceCostsMap, bool show = false) {
         List <Point> movementTiles = new List<Point>();
 
-        for (int index1 = 0; index1 < distanceCostsMap.GetLength(0); index1++) {
-            for (int index2 = 0; index2 < distanceCostsMap.GetLength(1); index2++) {
-                int distanceCost = distanceCostsMap[index1, index2];
+        for (int x = 0; x < distanceCostsMap.GetLength(0); x++) {
+            for (int y = 0; y < distanceCostsMap.GetLength(1); y++) {
+                int distanceCost = distanceCostsMap[x, y];
 
-                // 9999 marks a tile that cannot be reached; other tiles count if their cost fits
+                // INFINITY marks a tile that cannot be reached; other tiles count if their cost fits
                 // the movement, e.g. cost 3 with movement 3 is included and cost 4 is not.
-                if (distanceCost < 9999 && distanceCost <= unitTileMovement) {
-                    movementTiles.Add(new Point(index1, index2));
+                if (distanceCost < Pathfinding.INFINITY && distanceCost <= unitTileMovement) {
+                    movementTiles.Add(new Point(x, y));
                 }
             }
         }
@@ -515,11 +514,11 @@ public class BattleController : Dorrilix.Core.Managers.GameManagerComponent, IBa
         // A tile at the area's edge yields only the in-bounds part of the map, so the caster's own
         // tile is the only one taken out.
         bool[,] areaMap = Pathfinding.CalculateAreaMap(origin, skill.AreaSize);
-        for (int index1 = 0; index1 < areaMap.GetLength(0); index1++) {
-            for (int index2 = 0; index2 < areaMap.GetLength(1); index2++) {
-                if (areaMap[index1, index2]) {
-                    if (!(index1 == origin.x && index2 == origin.y)) {//exclude the caster from its skill area tiles
-                        skillTiles.Add(new Point(index1, index2));
+        for (int x = 0; x < areaMap.GetLength(0); x++) {
+            for (int y = 0; y < areaMap.GetLength(1); y++) {
+                if (areaMap[x, y]) {
+                    if (!(x == origin.x && y == origin.y)) {//exclude the caster from its skill area tiles
+                        skillTiles.Add(new Point(x, y));
                     }
                 }
             }

@@ -55,9 +55,8 @@ public class LevelData : ILevel
         }
         else log.Add($"No unit");
 
-        // Matches LevelController.INFINITY. noType tiles with no unit are also reported as
-        // obstacles.
-        if(terrainType.distanceCost == 9999 && !hasUnit) {
+        // noType tiles with no unit are also reported as obstacles.
+        if(terrainType.distanceCost == LevelController.INFINITY && !hasUnit) {
             log.Add("This is some kind of obstacle.");
         }
 

@@ -96,9 +96,9 @@ namespace Dorrilix.AI {
 
         private BasicUnit DetectClosestUnit(List<GameObject> units) {
             BasicUnit target = null;
-            // 9999 is the unreachable sentinel. A neighbor costing 9999 is taken only while no target
-            // is set, so the first unit is returned when none can be reached.
-            int smallestCost = 9999;
+            // INFINITY is the unreachable sentinel. A neighbor costing INFINITY is taken only while
+            // no target is set, so the first unit is returned when none can be reached.
+            int smallestCost = Pathfinding.INFINITY;
             foreach (GameObject u in units) {
                 BasicUnit unit = u.GetComponent<BasicUnit>();
 
@@ -135,13 +135,13 @@ namespace Dorrilix.AI {
             List<Point> movementTiles = gameManager.BattleController.GetCurrentMovementTiles(activeUnit.position, activeUnit.Stats.tileMovement, movementCosts);
 
             // The first approach is to get the closest tile
-            int minCost = 9999;
+            int minCost = Pathfinding.INFINITY;
             // Starting from the first neighbor keeps closestNeighbor set even when every cost is
-            // 9999. minCost then stays 9999, and the random fallback is taken.
+            // INFINITY. minCost then stays INFINITY, and the random fallback is taken.
             Point closestNeighbor = neighbors[0];
             foreach (Point n in neighbors) {
                 int c = movementCosts[n.x, n.y];
-                if (c < minCost && c != 9999) {
+                if (c < minCost && c != Pathfinding.INFINITY) {
                     minCost = c;
                     closestNeighbor = n;
                 }
@@ -150,23 +150,23 @@ namespace Dorrilix.AI {
             Debug.Log("Closest neighbor is " + closestNeighbor);
 
             // We get the smallest distance out of the distances from the movement tiles to this neighbor
-            int lastFirstMinDist = 9999;
+            int minDistance = Pathfinding.INFINITY;
             Point bestTarget = null;
             foreach (Point m in movementTiles) {
                 var unitStats = activeUnit.Stats;
                 // Builds a full distance map from each candidate tile. The strict comparison keeps
                 // the first tile when distances tie.
                 int distance = Pathfinding.CalculateDistanceCostsMap(m, unitStats)[closestNeighbor.x, closestNeighbor.y];
-                if (distance < lastFirstMinDist && distance != 9999) {
+                if (distance < minDistance && distance != Pathfinding.INFINITY) {
 
                     // Update the tile and the distance to it
-                    lastFirstMinDist = distance;
+                    minDistance = distance;
                     bestTarget = m;
                 }
             }
 
             // Check whether theres a way to the target
-            if (minCost == 9999 || bestTarget == activeUnit.position) {
+            if (minCost == Pathfinding.INFINITY || bestTarget == activeUnit.position) {
                 
                 Debug.Log("Argggh! Couldn´t find a path dude :/. Moving randomly.");
                 yield return StartCoroutine(MoveToRandomLocation());

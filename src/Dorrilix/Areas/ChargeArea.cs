@@ -52,9 +52,9 @@ namespace Dorrilix.Areas
 
         public bool CheckTargetCanBeReached(Queue<Point> chargePath, int[,] chargerPathFinding)
         {
-            // A cost of 9999 in the path map marks a tile the unit cannot reach; one such tile
+            // A cost of INFINITY in the path map marks a tile the unit cannot reach; one such tile
             // blocks the whole charge.
-            return !chargePath.Any(p => chargerPathFinding[p.x, p.y] == 9999);
+            return !chargePath.Any(p => chargerPathFinding[p.x, p.y] == Pathfinding.INFINITY);
         }
 
         public bool CheckTargetCanBeMoved(BasicUnit target, int[,] targetPathMap)
@@ -64,7 +64,7 @@ namespace Dorrilix.Areas
             Point nextPointAfterTarget = base.NextPointByOrientation(target.position, this.MovingTowards);
             bool insideLevel = nextPointAfterTarget.x >= 0 && nextPointAfterTarget.y >= 0
                 && nextPointAfterTarget.x < targetPathMap.GetLength(0) && nextPointAfterTarget.y < targetPathMap.GetLength(1);
-            return insideLevel && !(targetPathMap[nextPointAfterTarget.x, nextPointAfterTarget.y] == 9999);
+            return insideLevel && !(targetPathMap[nextPointAfterTarget.x, nextPointAfterTarget.y] == Pathfinding.INFINITY);
         }
 
         public virtual int[,] GetPathFindingMap(BasicUnit unit)
