@@ -9,9 +9,9 @@ public class AscendingTextEffect : MonoBehaviour
     // Moving Damage Noti
     [SerializeField] private Rigidbody2D rb;
 
-    public void DoAnimation(Vector3 origin, string zText, Color color)
+    public void DoAnimation(Vector3 origin, string text, Color color)
     {
-        this.Text.text = zText;
+        this.Text.text = text;
         this.Text.color = color;
         this.Text.CrossFadeAlpha(1f, 0f, true);
 

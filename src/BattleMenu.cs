@@ -10,7 +10,7 @@ public class BattleMenu : Singleton<BattleMenu>, ILoadGameManager
     // Sizes and misc
     private const int canvasUnitsInWorldUnit = 49;
     private int cameraTilesWidth;
-    private int cameraTilesHeigth;
+    private int cameraTilesHeight;
 
     public bool isActionsMenuActive;
     public bool isSkillsSubmenuActive;
@@ -29,7 +29,7 @@ public class BattleMenu : Singleton<BattleMenu>, ILoadGameManager
        
         if (GameObject.Find("GameManager"))
         {
-            gameManager = GameManager.Instance as IGameManager;
+            gameManager = GameManager.Instance;
         }
         else
         {
@@ -56,7 +56,7 @@ public class BattleMenu : Singleton<BattleMenu>, ILoadGameManager
         // null and the next line throws.
         ReferenceGameManager();
 
-        this.cameraTilesHeigth = gameManager.Level.Height; 
+        this.cameraTilesHeight = gameManager.Level.Height; 
         this.cameraTilesWidth = gameManager.Level.Width;
         
         actionsPanel = transform.GetChild(0).gameObject;
@@ -96,9 +96,9 @@ public class BattleMenu : Singleton<BattleMenu>, ILoadGameManager
             {
                 menuPosition.y = unitPosition.y + 1;
             }
-            else if (menuPosition.y > (cameraTilesHeigth - 3))
+            else if (menuPosition.y > (cameraTilesHeight - 3))
             {
-                menuPosition.y = cameraTilesHeigth - 2;
+                menuPosition.y = cameraTilesHeight - 2;
             }
             
             transform.position = menuPosition;

@@ -11,9 +11,9 @@ public class FallingTextEffect : MonoBehaviour
 	[SerializeField]
 	private Rigidbody2D rb;
 		
-	public void DoAnimation (Vector3 origin, string zText)
+	public void DoAnimation (Vector3 origin, string text)
 	{
-		Text.text = zText;
+		Text.text = text;
 		this.transform.position = origin;
 		this.gameObject.SetActive(true);
 

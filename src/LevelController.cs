@@ -81,8 +81,7 @@ public class LevelController : GameManagerComponent, ILevelController
         }
         catch (NullReferenceException e)
         {
-            string message = e.Message;
-            Debug.LogError(string.Format("Couldn't load tiled level: {0}", message));
+            Debug.LogError(string.Format("Couldn't load tiled level: {0}", e.Message));
             return null;
         }
     }
@@ -217,29 +216,29 @@ public class LevelController : GameManagerComponent, ILevelController
                     int layermaskObjects = 1 << LayerMask.NameToLayer("Objects");
                     // A zero-direction ray acts as a point test at the tile centre. Only colliders
                     // at depth -1 to 10 on the "Objects" layer count.
-                    RaycastHit2D hit = Physics2D.Raycast(new Vector2(coordX + 0.5f, coordY + 0.5f), Vector2.zero, Mathf.Infinity, layermaskObjects, -1, 10);
+                    RaycastHit2D objectHit = Physics2D.Raycast(new Vector2(coordX + 0.5f, coordY + 0.5f), Vector2.zero, Mathf.Infinity, layermaskObjects, -1, 10);
                     // bit shifft layermask
-                    if (hit.collider == null)
+                    if (objectHit.collider == null)
                     {
                         gameLevel.ObjectsInfo[coordX, coordY] = null;
                     }
                     else
                     {
-                        gameLevel.ObjectsInfo[coordX, coordY] = hit.collider.gameObject;
+                        gameLevel.ObjectsInfo[coordX, coordY] = objectHit.collider.gameObject;
                     }
 
                     int layermaskUnits = 1 << LayerMask.NameToLayer("Units");
                     // Same point test for the "Units" layer. Only the first hit is stored, so one
                     // GameObject per tile is kept.
-                    RaycastHit2D hit1 = Physics2D.Raycast(new Vector2(coordX + 0.5f, coordY + 0.5f), Vector2.zero, Mathf.Infinity, layermaskUnits, -1, 10);
+                    RaycastHit2D unitHit = Physics2D.Raycast(new Vector2(coordX + 0.5f, coordY + 0.5f), Vector2.zero, Mathf.Infinity, layermaskUnits, -1, 10);
                     // bit shifft layermask
-                    if (hit1.collider == null)
+                    if (unitHit.collider == null)
                     {
                         gameLevel.UnitsInfo[coordX, coordY] = null;
                     }
                     else
                     {
-                        gameLevel.UnitsInfo[coordX, coordY] = hit1.collider.gameObject;
+                        gameLevel.UnitsInfo[coordX, coordY] = unitHit.collider.gameObject;
                     }
                     coordY++;
                 }
@@ -273,11 +272,11 @@ public class LevelController : GameManagerComponent, ILevelController
 
         // Tiled gids are 1-based while tileset ids are 0-based, so gid 5 looks up id 4. A gid that
         // is not a number makes int.Parse throw.
-        int idFirst = int.Parse(tileGID) - 1;
+        int tileId = int.Parse(tileGID) - 1;
         string type = "";
 
         // selects terrain type for layer below
-        string xPathExpression = "/map/tileset/tile[@id='" + idFirst + "']/properties/property[@name='Terrain']/@value";
+        string xPathExpression = "/map/tileset/tile[@id='" + tileId + "']/properties/property[@name='Terrain']/@value";
         try
         {
             type = levelXMLFile.SelectSingleNode(xPathExpression).Value;
@@ -348,11 +347,11 @@ public class LevelController : GameManagerComponent, ILevelController
         newTerrain.distanceCost = INFINITY;
         newTerrain.evasionRate = 0;
 
-        int idSecond = int.Parse(tileGID) - 1;
+        int tileId = int.Parse(tileGID) - 1;
         string type = "";
 
         // selects terrain type for the layer above
-        string xPathExpression = "/map/tileset/tile[@id='" + idSecond + "']/properties/property[@name='Terrain']/@value";
+        string xPathExpression = "/map/tileset/tile[@id='" + tileId + "']/properties/property[@name='Terrain']/@value";
         try
         {
             type = levelXMLFile.SelectSingleNode(xPathExpression).Value;

@@ -23,9 +23,9 @@ public class OrthogonalCursor : BaseCursor
         positionY = Mathf.FloorToInt(cursorGO.transform.position.y);
         // Index 0 is the X limit and index 1 the Y limit. Both are inclusive: the cursor may stand
         // on limitX and limitY themselves.
-        int[] a = Singleton<Dorrilix.Core.Managers.HudManager>.Instance.CursorController.GetLevelLimits();
-        limitX = a[0];
-        limitY = a[1];
+        int[] levelLimits = Singleton<Dorrilix.Core.Managers.HudManager>.Instance.CursorController.GetLevelLimits();
+        limitX = levelLimits[0];
+        limitY = levelLimits[1];
         var activePlayer = Singleton<Dorrilix.Core.Managers.HudManager>.Instance.CursorController.GetActivePlayer();
         // Any player string other than "P1" gives the cursor to P2.
         controllingPlayer = activePlayer == "P1" ? PlayerType.P1 : PlayerType.P2;

@@ -151,16 +151,16 @@ namespace Dorrilix.Areas {
 
             // This sets both the property and the local. When the result is none, the tiles
             // deleted above are not rebuilt, and the area stays empty until the next cursor move.
-            Orientation uptadedOrientation = Orientation = CalculateOrientation(Origin, Cursor);
-            if (uptadedOrientation != Orientation.none) {
+            Orientation updatedOrientation = Orientation = CalculateOrientation(Origin, Cursor);
+            if (updatedOrientation != Orientation.none) {
                 switch (AreaShape) {
                     case AreaShape.line:
                         // The line length comes from the current tile count, so a line keeps the
                         // same number of tiles as it pivots.
-                        BuildLineArea(Origin, Tiles.Count, uptadedOrientation);
+                        BuildLineArea(Origin, Tiles.Count, updatedOrientation);
                         break;
                     case AreaShape.cone:
-                        BuildConeArea(Origin, Size, uptadedOrientation);
+                        BuildConeArea(Origin, Size, updatedOrientation);
                         break;
                 }
                 gameObject.GetComponent<SkillArea>().GetComponent<AreaOfEffect>().InstantiateTiles();

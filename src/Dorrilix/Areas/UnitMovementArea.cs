@@ -39,10 +39,10 @@ namespace Dorrilix.Areas {
 
         private GameObject NewMovementTile(float posX, float posY) {
 
-            GameObject skillTileInstance = Instantiate(movementTilePrefab);
+            GameObject movementTileInstance = Instantiate(movementTilePrefab);
 
             // Show the location the tile will spawn onto screen
-            skillTileInstance.transform.position = new Vector2(posX, posY);
+            movementTileInstance.transform.position = new Vector2(posX, posY);
             // The offset changes only the tile's name; the spawn position stays the raw
             // coordinate.
             if (Projection.HasOffset()) {
@@ -50,13 +50,13 @@ namespace Dorrilix.Areas {
                 posX -= offset[0];
                 posY -= offset[1];
             }
-            skillTileInstance.name = string.Format("_movementAreaTile_[{0},{1}]", posX, posY);
-            skillTileInstance.tag = "MovementTile";
+            movementTileInstance.name = string.Format("_movementAreaTile_[{0},{1}]", posX, posY);
+            movementTileInstance.tag = "MovementTile";
             // The MovementArea layer must be defined in the project, because NameToLayer returns
             // -1 for an unknown name.
-            skillTileInstance.layer = LayerMask.NameToLayer("MovementArea");
+            movementTileInstance.layer = LayerMask.NameToLayer("MovementArea");
 
-            return skillTileInstance;
+            return movementTileInstance;
         }
     }
 }

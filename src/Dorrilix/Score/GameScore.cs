@@ -84,10 +84,10 @@ namespace Dorrilix.Score
         }
 
         // set the player score by player index (not number)
-        public void SetPlayerScoreByPlayerIndex(PlayerScore playerScore, int playerNumber)
+        public void SetPlayerScoreByPlayerIndex(PlayerScore playerScore, int playerIndex)
         {
-            if (playerNumber == 0) PlayerScores[0] = playerScore;
-            else if (playerNumber == 1) PlayerScores[1] = playerScore;
+            if (playerIndex == 0) PlayerScores[0] = playerScore;
+            else if (playerIndex == 1) PlayerScores[1] = playerScore;
             else throw new Exception("Unknown player index!");
         }
     }

@@ -128,10 +128,10 @@ namespace Dorrilix.Core.Managers
             int layerMask = 1 << LayerMask.NameToLayer("MovementArea");
             // A point test at the tile centre (x + 0.5, y + 0.5), with zero direction and depth
             // limited to -10..10.
-            RaycastHit2D collider = Physics2D.Raycast(new Vector2(destiny.x + 0.5f, destiny.y + 0.5f), Vector2.zero, Mathf.Infinity, layerMask, -10, 10);
+            RaycastHit2D hit = Physics2D.Raycast(new Vector2(destiny.x + 0.5f, destiny.y + 0.5f), Vector2.zero, Mathf.Infinity, layerMask, -10, 10);
             try
             {
-                if (collider.collider.tag == "MovementTile") return true;
+                if (hit.collider.tag == "MovementTile") return true;
                 else return false;
             }
             catch (System.NullReferenceException)

@@ -29,7 +29,7 @@ namespace Dorrilix.IngameElements.Units
         //Basic Attack used when not specified, even if unit doesn't know it.
         public string BasicAttack;
         //UI canvas with spinning gear
-        GameObject healhBarObject;
+        GameObject healthBarObject;
         GameObject skillPointsMeter;
         public GameObject TurnOrderObject;
         Image healthBar;
@@ -388,7 +388,7 @@ namespace Dorrilix.IngameElements.Units
             Point position = target.position;
             var targetEvasionRate = gameManager.Level.TerrainInfo[position.x, position.y].evasionRate;
             var damage = this.CalculatePhysicalDamage(target, Stats.physicalAttack, 10, 15, targetEvasionRate);
-            yield return StartCoroutine(RangedSequenceCoroutine(this.gameObject, target.gameObject, (int)damage));
+            yield return StartCoroutine(RangedSequenceCoroutine(this.gameObject, target.gameObject, damage));
         }
         #endregion
 
@@ -400,7 +400,7 @@ namespace Dorrilix.IngameElements.Units
         /// <param name="damageAnimation"></param>
         public void ApplyDamage(int damage, ReceiveDamageAnimations damageAnimation = ReceiveDamageAnimations.squeeze)
         {
-            StartCoroutine(ApplyDamageCouroutine(damage, damageAnimation));
+            StartCoroutine(ApplyDamageCoroutine(damage, damageAnimation));
         }
         public void Defend(BasicUnit self)
         {
@@ -418,7 +418,7 @@ namespace Dorrilix.IngameElements.Units
 
 
         #region Animations
-        private IEnumerator ApplyDamageCouroutine(int damage, ReceiveDamageAnimations damageAnimation = ReceiveDamageAnimations.squeeze)
+        private IEnumerator ApplyDamageCoroutine(int damage, ReceiveDamageAnimations damageAnimation = ReceiveDamageAnimations.squeeze)
         {
             if (damageAnimation == ReceiveDamageAnimations.squeeze)
             {
@@ -432,7 +432,7 @@ namespace Dorrilix.IngameElements.Units
             this.Stats.HP -= damage;
             // HP can drop below 0, which makes the fill negative; that only happens on the path
             // where the unit is destroyed.
-            this.healthBar.fillAmount = (float)this.Stats.HP / (float)this.InitialStats.HP;
+            this.healthBar.fillAmount = (float)this.Stats.HP / this.InitialStats.HP;
             Debug.Log(damage + " received, HP left: " + this.Stats.HP);
 
             // Death skips the de-squeeze or de-shove animation, because the unit is removed
@@ -513,11 +513,11 @@ namespace Dorrilix.IngameElements.Units
                 return;
             }
             // Find the warstreams that no longer apply to the unit
-            var unitsToBeUnstreamed = StreamedBy.Except(currentWarstreams.Select(w => w.Caster)).Select(w => (WarstreamerUnit) w).Select(w => w.Warstream).ToList();
+            var warstreamsToLeave = StreamedBy.Except(currentWarstreams.Select(w => w.Caster)).Select(w => (WarstreamerUnit) w).Select(w => w.Warstream).ToList();
             // Proceed to unstream unit
-            for (int i = 0; i < unitsToBeUnstreamed.Count; i++)
+            for (int i = 0; i < warstreamsToLeave.Count; i++)
             {
-                RemoveFromWarstream(unitsToBeUnstreamed[i].Caster as WarstreamerUnit);
+                RemoveFromWarstream(warstreamsToLeave[i].Caster as WarstreamerUnit);
             }
 
             for (int i = 0; i < currentWarstreams.Count; i++)
@@ -548,17 +548,17 @@ namespace Dorrilix.IngameElements.Units
         /// </summary>
         public void InstantiateHealthBar()
         { //It's called a HealthBar, but it's a spinning gear + hp bar
-            this.healhBarObject = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Canvas/HealthBar/HealthBarCanvas", typeof(GameObject)));
-            healhBarObject.name = "HealthBar";
-            healhBarObject.transform.SetParent(this.parent);
-            healhBarObject.transform.position = parent.position;
-            healhBarObject.transform.localPosition = new Vector3(0.5f, 0.9f, 0.0f);
-            healhBarObject.GetComponent<Canvas>().sortingLayerName = "Units";
-            this.healthBar = healhBarObject.transform.Find("Background/Bar").GetComponent<Image>();
+            this.healthBarObject = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Canvas/HealthBar/HealthBarCanvas", typeof(GameObject)));
+            healthBarObject.name = "HealthBar";
+            healthBarObject.transform.SetParent(this.parent);
+            healthBarObject.transform.position = parent.position;
+            healthBarObject.transform.localPosition = new Vector3(0.5f, 0.9f, 0.0f);
+            healthBarObject.GetComponent<Canvas>().sortingLayerName = "Units";
+            this.healthBar = healthBarObject.transform.Find("Background/Bar").GetComponent<Image>();
         }
         public void ToggleUnitUIVisibility()
         {
-            this.healhBarObject.SetActive(!healhBarObject.activeSelf);
+            this.healthBarObject.SetActive(!healthBarObject.activeSelf);
             this.skillPointsMeter.SetActive(!skillPointsMeter.activeSelf);
         }
         public void EnableDebugColorMask()
@@ -629,7 +629,7 @@ namespace Dorrilix.IngameElements.Units
             BasicUnit targetScript = target.GetComponent<BasicUnit>();
             if (damage > 0)
             {
-                yield return this.StartCoroutine(targetScript.ApplyDamageCouroutine(damage, ReceiveDamageAnimations.squeeze));
+                yield return this.StartCoroutine(targetScript.ApplyDamageCoroutine(damage, ReceiveDamageAnimations.squeeze));
             }
             this.iTweenHelper.RemoveMeleeRotationAnim(attacker, time);
             yield return new WaitForSeconds(time);
@@ -676,7 +676,7 @@ namespace Dorrilix.IngameElements.Units
                 this.hudManager.ShowDamage(damage, targetScript.transform.position);
                 // All Barrage targets take damage at the same time while the attacker's animation
                 // goes on; the sequence ends once every one of them is done.
-                damages.Add(this.StartCoroutine(targetScript.ApplyDamageCouroutine(damage, ReceiveDamageAnimations.squeeze)));
+                damages.Add(this.StartCoroutine(targetScript.ApplyDamageCoroutine(damage, ReceiveDamageAnimations.squeeze)));
             }
             //Shaky cam easter egg
             iTween.ShakePosition(CameraManager.Instance.MainCamera.gameObject, iTween.Hash("x", 0.2f, "y", 0.3f, "time", 0.9f));
@@ -757,7 +757,7 @@ namespace Dorrilix.IngameElements.Units
                 // updated first. The destination must be inside the level arrays.
                 yield return StartCoroutine(targetScript.MovePathCoroutine(queue));
             }
-            yield return this.StartCoroutine(targetScript.ApplyDamageCouroutine(damage, ReceiveDamageAnimations.shove));
+            yield return this.StartCoroutine(targetScript.ApplyDamageCoroutine(damage, ReceiveDamageAnimations.shove));
             yield return new WaitForSeconds(time);
         }
 
@@ -814,15 +814,15 @@ namespace Dorrilix.IngameElements.Units
                 BasicUnit targetScript = targets[i].GetComponent<BasicUnit>();
                 var targetEvasionRate = gameManager.Level.TerrainInfo[targetScript.position.x, targetScript.position.y].evasionRate;
                 int targetDamage = this.CalculatePhysicalDamage(targetScript, Stats.physicalAttack, 15, 20, targetEvasionRate);
-                // The integer division runs before Math.Round, so the value is truncated. Each
-                // later target in beam order takes less. Example: 20 damage gives 20, 11 (20 /
-                // 1.7) and 8 (20 / 2.4) for the first three.
-                int affectedDamage = (int)Math.Round((double)(targetDamage / (1 + (i * piercingFactor))));
+                // The division is in floats and the result is rounded. Each later target in beam
+                // order takes less. Example: 20 damage gives 20, 12 (20 / 1.7) and 8 (20 / 2.4) for
+                // the first three.
+                int affectedDamage = (int)Math.Round(targetDamage / (1 + (i * piercingFactor)));
                 //Display damage on hud
                 hudManager.ShowDamage(affectedDamage, targetScript.transform.position);
                 if (affectedDamage > 0)
                 {
-                    yield return StartCoroutine(targets[i].GetComponent<BasicUnit>().ApplyDamageCouroutine(affectedDamage, ReceiveDamageAnimations.squeeze));
+                    yield return StartCoroutine(targets[i].GetComponent<BasicUnit>().ApplyDamageCoroutine(affectedDamage, ReceiveDamageAnimations.squeeze));
                 }
             }
         }
@@ -842,16 +842,16 @@ namespace Dorrilix.IngameElements.Units
             for (int i = 0; i < allTargets.Count; i++)
             {
                 var unit = allTargets[i].GetComponent<BasicUnit>();
-                var targetEvasionRate2 = gameManager.Level.TerrainInfo[unit.position.x, unit.position.y].evasionRate;
+                var terrainEvasionRate = gameManager.Level.TerrainInfo[unit.position.x, unit.position.y].evasionRate;
                 // Only the terrain evasion is passed here; the local targetEvasionRate of 3 and
                 // damageValue are never read by CalculatePhysicalDamage, which uses
                 // Stats.physicalAttack.
-                var damage = this.CalculatePhysicalDamage(unit, damageValue, criticalChance, 40, targetEvasionRate2);
+                var damage = this.CalculatePhysicalDamage(unit, damageValue, criticalChance, 40, terrainEvasionRate);
                 hudManager.ShowDamage(damage, unit.transform.position);
                 if (damage > 0)
                 {
                     // Every target animates at once; the sequence ends once all of them are done.
-                    damages.Add(StartCoroutine(unit.GetComponent<BasicUnit>().ApplyDamageCouroutine(damage, ReceiveDamageAnimations.squeeze)));
+                    damages.Add(StartCoroutine(unit.GetComponent<BasicUnit>().ApplyDamageCoroutine(damage, ReceiveDamageAnimations.squeeze)));
                 }
             }
             foreach (Coroutine damage in damages)

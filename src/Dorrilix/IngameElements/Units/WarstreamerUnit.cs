@@ -146,14 +146,14 @@ namespace Dorrilix.IngameElements.Units
                 if(enemyWarstreamUnits.Count() > 0)
                 {
                     analysisStr += $" There are {enemyWarstreamUnits.Count()} enemy units in the warstream! Let's see what we've got...";
-                    var firstTarget = enemyWarstreamUnits[new System.Random().Next(enemyWarstreamUnits.Count)];
+                    var randomTarget = enemyWarstreamUnits[new System.Random().Next(enemyWarstreamUnits.Count)];
                     // One enemy is picked at random, and one of three stats is reported. SP
                     // recovery is shown as floor(initial SP × 0.35), so an initial SP of 20
                     // reports 7.
                     int causeOfDeath = new System.Random().Next(3);
-                    if (causeOfDeath == 0) analysisStr += $" {firstTarget.name} in {firstTarget.position.ToString()} has speed {firstTarget.Stats.speed}";
-                    else if (causeOfDeath == 1) analysisStr += $" {firstTarget.name} in {firstTarget.position.ToString()} has HP {firstTarget.Stats.HP.ToString()}, out of their {firstTarget.InitialStats.HP.ToString()}!";
-                    else analysisStr += $" {firstTarget.name} in {firstTarget.position.ToString()} recovers {((int)Math.Floor(firstTarget.InitialStats.SP * 0.35f)).ToString()} skill points per turn. Hah.";
+                    if (causeOfDeath == 0) analysisStr += $" {randomTarget.name} in {randomTarget.position.ToString()} has speed {randomTarget.Stats.speed}";
+                    else if (causeOfDeath == 1) analysisStr += $" {randomTarget.name} in {randomTarget.position.ToString()} has HP {randomTarget.Stats.HP.ToString()}, out of their {randomTarget.InitialStats.HP.ToString()}!";
+                    else analysisStr += $" {randomTarget.name} in {randomTarget.position.ToString()} recovers {((int)Math.Floor(randomTarget.InitialStats.SP * 0.35f)).ToString()} skill points per turn. Hah.";
                 }
                 else
                 {
