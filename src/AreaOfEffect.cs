@@ -61,7 +61,7 @@ public abstract class AreaOfEffect : MonoBehaviour, IAreaOfEffect
         
         // Half the side rounded down, so the square is centred on origin: size 3 gives projection
         // 1 and tiles from origin-1 to origin+1 on each axis.
-        int projection = (int)Math.Floor((double)(size/2f));
+        int projection = (int)Math.Floor(size/2f);
 
         for(int i = 0; i < size; ++i){
             for(int j = 0; j < size; ++j){

@@ -36,7 +36,7 @@ class IsometricCursor : BaseCursor
 
     public override void ChangePosition(Point newPosition)
     {
-        ChangePosition((float)newPosition.x, (float)newPosition.y);
+        ChangePosition(newPosition.x, newPosition.y);
     }
 
     public override void ChangePosition(float newPositionX, float newPositionY)

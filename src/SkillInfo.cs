@@ -37,11 +37,6 @@ public static class SkillInfo {
     /// Scans the "Skill Name" column and returns the first match. It throws when none matches.
     /// </summary>
     public static Skill GetSkillInfoByName(string skillName) {
-        Skill skill = new Skill();
-        skill.Id = "";
-        skill.Type = SkillType.noType;
-        skill.AreaSize = 0;
-
         var serialisedObjects = TextSkillData.Value;
         for (int i = 0; i < serialisedObjects.Count; i++)
         {

@@ -178,9 +178,7 @@ public class UnitAttributes : MonoBehaviour, IUnitAttributes
         FieldInfo field = typeof(UnitStats).GetField(stat_name, BindingFlags.Instance |
                  BindingFlags.Public);
 
-        int originalValue = (int)field.GetValue(initialStats);
-
-        return originalValue;
+        return (int)field.GetValue(initialStats);
     }
 
     /// <summary>
@@ -193,9 +191,8 @@ public class UnitAttributes : MonoBehaviour, IUnitAttributes
                 BindingFlags.Public);
 
         int originalValue = (int)field.GetValue(initialStats);
-        int result = (int)Mathf.Floor(originalValue);
 
-        field.SetValue(Stats, result);
+        field.SetValue(Stats, originalValue);
     }    
 
 

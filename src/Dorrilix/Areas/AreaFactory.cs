@@ -135,7 +135,6 @@ namespace Dorrilix.Areas
 			List<Point> tiles) {
 			Point origin = caster.position;
 			GameObject area = CreateType(type, origin, tiles, caster);
-			IAreaOfEffect AOEScript = area.GetComponent<IAreaOfEffect>();
 			
 			return area;
 		}
@@ -145,7 +144,6 @@ namespace Dorrilix.Areas
 			Point origin,
 			List<Point> tiles) {
 			GameObject area = CreateType(type, origin, tiles);
-			AreaOfEffect AOEScript = area.GetComponent<AreaOfEffect>();
 			
 			return area;
 		}

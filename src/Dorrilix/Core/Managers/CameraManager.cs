@@ -58,7 +58,7 @@ namespace Dorrilix.Core.Managers
 
         public void ConfigureCameraMovement(LevelData levelData = null)
         {
-            ILevel level = (ILevel) levelData ?? gameManager.Level;
+            ILevel level = levelData ?? gameManager.Level;
 
             // Scrolling turns on only above 16 wide or 9 high: a 16×9 level stays fixed, while
             // 17×9 scrolls. The manager flag and the component flag are kept in step.
