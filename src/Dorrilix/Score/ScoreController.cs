@@ -462,28 +462,28 @@ namespace Dorrilix.Score
         public void CheckAnyPlayerApproachingVictoryCondition(List<float[]> recentWeightedRatios)
         {
             // Warns once more than 3 entries in the window are past the threshold.
-            int percentageOfHistoryAllowedDifference = 3;
+            int warningEntryCount = 3;
 
             // P1 is near a propaganda victory
-            if (recentWeightedRatios.Where(s => s[0] * 100 > VictoryThreshold).Count() > percentageOfHistoryAllowedDifference)
+            if (recentWeightedRatios.Where(s => s[0] * 100 > VictoryThreshold).Count() > warningEntryCount)
             {
                 GameLog.LogEvent("P1 is close to a Propaganda Victory!!!");
             }
 
             // P2 is near a propaganda victory
-            if (recentWeightedRatios.Where(s => s[0] * 100 < 100 - VictoryThreshold).Count() > percentageOfHistoryAllowedDifference)
+            if (recentWeightedRatios.Where(s => s[0] * 100 < 100 - VictoryThreshold).Count() > warningEntryCount)
             {
                 GameLog.LogEvent("P2 is close to a Propaganda Victory!!!");
             }
 
             // P1 is near a warfare victory
-            if (recentWeightedRatios.Where(s => s[1] * 100 > VictoryThreshold).Count() > percentageOfHistoryAllowedDifference)
+            if (recentWeightedRatios.Where(s => s[1] * 100 > VictoryThreshold).Count() > warningEntryCount)
             {
                 GameLog.LogEvent("P1 is close to a Warfare Victory!!!");
             }
 
             // P2 is near a warfare victory
-            if (recentWeightedRatios.Where(s => s[1] * 100 < 100 - VictoryThreshold).Count() > percentageOfHistoryAllowedDifference)
+            if (recentWeightedRatios.Where(s => s[1] * 100 < 100 - VictoryThreshold).Count() > warningEntryCount)
             {
                 GameLog.LogEvent("P2 is close to a Warfare Victory!!!");
             }
